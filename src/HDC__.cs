@@ -1,0 +1,3 @@
+namespace brabevex.I2cApi.DotNet
+{
+}
