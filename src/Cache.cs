@@ -130,6 +130,15 @@ namespace brabevex.I2cApi.DotNet
             return cached_value.value;
         }
 
+        public System.Collections.Generic.IEnumerable<object> Values
+        {
+            get
+            {
+                foreach (Value cached_value in new ArrayList(m_values.Values))
+                    yield return cached_value.value;
+            }
+        }
+
         public void Clear()
         {
             m_values.Clear();

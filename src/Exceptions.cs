@@ -310,6 +310,21 @@ namespace brabevex.I2cApi.DotNet
     internal
     ExceptionI2cAddress(CException* exp) :
       base(UnmanagedStrings.ToString((byte*)exp->Description)) { }
+
+    internal
+    ExceptionI2cAddress(ushort address, bool ten_bit_address) :
+      base(string.Format("0x{0:X} is no valid {1} bit I2C address.", address, ten_bit_address ? 10 : 7)) { }
+  }
+
+  /// <summary>
+  /// Raised if the first address of an address range lies behind its last address.
+  /// </summary>
+  public class ExceptionI2cAddressRange :
+    Exception
+  {
+    internal
+    ExceptionI2cAddressRange(I2cAddress first, I2cAddress last) :
+      base(string.Format("The I2C address range {0} .. {1} is invalid.", first, last)) { }
   }
 
   /// <summary>
@@ -324,6 +339,10 @@ namespace brabevex.I2cApi.DotNet
     internal
     ExceptionSmbI2cAddress(CException* exp) :
       base(UnmanagedStrings.ToString((byte*)exp->Description)) { }
+
+    internal
+    ExceptionSmbI2cAddress() :
+      base("SMBus supports 7 bit I2C addresses only.") { }
   }
 
   /// <summary>

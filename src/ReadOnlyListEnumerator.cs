@@ -11,6 +11,9 @@ namespace brabevex.I2cApi.DotNet
 	/// </summary>
 	public partial class ReadOnlyListEnumerator<T> : IEnumerator<T>
 	{
+		private IReadOnlyList<T> m_list;
+		private int m_pos;
+
 		public T Current
 		{
 			get

@@ -56,7 +56,7 @@ namespace brabevex.I2cApi.DotNet
     {
       DateTime unlimited_service_contract;
       // "Unlimited" is the same base date moved forward by 32767 months, the largest signed 16-bit
-      // value, giving 4730-07-31; an equal date is read as unlimited, any other as a real end
+      // value, giving 4730-08-31; an equal date is read as unlimited, any other as a real end
       // date.
       unlimited_service_contract = new DateTime(2000, 01, 31).AddMonths(32767);
       return service_contract == unlimited_service_contract;
