@@ -1970,6 +1970,27 @@ namespace brabevex.I2cApi.DotNet
         }
 
         /// <summary>
+        /// clone implementation for this class - create a real clone
+        /// </summary>
+        /// <returns>the cloned object</returns>
+        public object Clone()
+        {
+            IrdDevice cloned_device = (IrdDevice)MemberwiseClone();
+            cloned_device.m_vendor_specific_information = new ArrayList(m_vendor_specific_information);
+            cloned_device.m_smbus_udid = m_smbus_udid == null ? null : m_smbus_udid.Clone() as Udid;
+            cloned_device.m_registers = new Dictionary<string, Register>();
+            foreach (KeyValuePair<string, Register> this_register in m_registers)
+                cloned_device.m_registers.Add(this_register.Key, this_register.Value.Clone() as Register);
+            cloned_device.m_types = new Dictionary<string, Type>();
+            foreach (KeyValuePair<string, Type> this_type in m_types)
+                cloned_device.m_types.Add(this_type.Key, this_type.Value.Clone() as Type);
+            cloned_device.m_values = m_values.ConvertAll(this_value => this_value.Clone() as Value);
+            cloned_device.m_values_by_register = new Dictionary<string, List<Value>>();
+            cloned_device.Update();
+            return cloned_device;
+        }
+
+        /// <summary>
         /// This function must be called by the client whenever new data were added and prior its usage.
         /// </summary>
         public void Update()
@@ -2166,6 +2187,26 @@ namespace brabevex.I2cApi.DotNet
         }
 
         /// <summary>
+        /// Compares two dictionaries for equality: the same keys with equal values.
+        /// </summary>
+        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+        private static bool IsEqual<TKey, TValue>(Dictionary<TKey, TValue> obj1, Dictionary<TKey, TValue> obj2)
+        {
+            if (Object.ReferenceEquals(obj1, obj2) == true)
+                return true;
+            if (obj1 == null || obj2 == null || obj1.Count != obj2.Count)
+                return false;
+
+            foreach (KeyValuePair<TKey, TValue> this_pair in obj1)
+            {
+                TValue value2;
+                if (!obj2.TryGetValue(this_pair.Key, out value2) || !IsEqual((object)this_pair.Value, (object)value2))
+                    return false;
+            }
+            return true;
+        }
+
+        /// <summary>
         /// Compares two ArrayLists for equality.
         /// </summary>
         /// <param name="obj1">first ArryList</param>
@@ -2352,6 +2393,6 @@ namespace brabevex.I2cApi.DotNet
         private Dictionary<string, Register> m_registers;
         private Dictionary<string, Type> m_types;
         private List<Value> m_values;
-        private readonly Dictionary<string, List<Value>> m_values_by_register;
+        private Dictionary<string, List<Value>> m_values_by_register;
     }
 }
