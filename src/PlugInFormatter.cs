@@ -30,6 +30,37 @@ namespace brabevex.I2cApi.DotNet {
         }
 
         /// <summary>
+        /// Writes the name in the bold font and, in the standard font, the bits bit_stop down to
+        /// bit_start of the data word and the description when it is not null, then ends the line.
+        /// </summary>
+        public void OutputValueAsBits(SmbTracerMessageCmdWord msg, byte bit_start, byte bit_stop, String name, String description) {
+            OutputBits(name, Word2BitString(msg.data_word, bit_start, bit_stop), description);
+        }
+        /// <summary>
+        /// Same as the word form, for the data byte.
+        /// </summary>
+        public void OutputValueAsBits(SmbTracerMessageCmdByte msg, byte bit_start, byte bit_stop, String name, String description) {
+            OutputBits(name, Byte2BitString(msg.data_byte, bit_start, bit_stop), description);
+        }
+
+        private void OutputBits(String name, String bits, String description) {
+            Output(name, m_bold_font);
+            String text = ": " + bits;
+            if (description != null) text += " " + description;
+            Output(text + "\n", m_std_font);
+        }
+
+        /// <summary>
+        /// Appends the text at the end of the box in the given font.
+        /// </summary>
+        private void Output(String text, Font font) {
+            m_result.SelectionStart = m_result.TextLength;
+            m_result.SelectionLength = 0;
+            m_result.SelectionFont = font;
+            m_result.SelectedText = text;
+        }
+
+        /// <summary>
         /// Bits are emitted from bit_stop down to bit_start, most significant first; for data 0x05,
         /// start 0, stop 3 the result is "0101". If bit_start is greater than bit_stop the string
         /// is empty.

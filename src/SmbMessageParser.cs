@@ -34,9 +34,9 @@ namespace brabevex.I2cApi.DotNet {
             if(msgs.Count < 1) return -1;
             ParsedTraceData msg = msgs[0] as ParsedTraceData;
             if(msg == null) return -1;
-            if(msg.start_cond == false) return -1;
+            if(msg.StartCond == false) return -1;
             if(msg.NumberOfAckDataBytes < 1) return -1;
-            return msg.data[0];
+            return msg.Data[0];
         }
 
         /// <summary>
@@ -47,12 +47,12 @@ namespace brabevex.I2cApi.DotNet {
             if(msgs.Count != 1) return false;
             ParsedTraceData msg = msgs[0] as ParsedTraceData;
             if(msg == null) return false;
-            if(msg.start_cond == false) return false;
-            if(msg.stop_cond == false) return false;
+            if(msg.StartCond == false) return false;
+            if(msg.StopCond == false) return false;
             if(tx_transfer) {
-                if(msg.data_direction != ParsedTraceData.DataDirection.DIRECTION_TX) return false;
+                if(msg.Direction != ParsedTraceData.DataDirection.DIRECTION_TX) return false;
             } else {
-                if(msg.data_direction != ParsedTraceData.DataDirection.DIRECTION_RX) return false;
+                if(msg.Direction != ParsedTraceData.DataDirection.DIRECTION_RX) return false;
             }
             return true;
         }
@@ -66,16 +66,16 @@ namespace brabevex.I2cApi.DotNet {
 
             ParsedTraceData msg = msgs[0] as ParsedTraceData;
             if(msg == null) return false;
-            if(msg.start_cond == false) return false;
-            if(msg.stop_cond == true) return false;
-            if(msg.data_direction != ParsedTraceData.DataDirection.DIRECTION_TX) return false;
+            if(msg.StartCond == false) return false;
+            if(msg.StopCond == true) return false;
+            if(msg.Direction != ParsedTraceData.DataDirection.DIRECTION_TX) return false;
 
             msg = msgs[1] as ParsedTraceData;
             if(msg == null) return false;
-            if(msg.start_cond == false) return false;
-            if(msg.stop_cond == false) return false;
+            if(msg.StartCond == false) return false;
+            if(msg.StopCond == false) return false;
             
-            if(msg.data_direction != ParsedTraceData.DataDirection.DIRECTION_RX) return false;
+            if(msg.Direction != ParsedTraceData.DataDirection.DIRECTION_RX) return false;
             return true;
         }
 
@@ -89,11 +89,11 @@ namespace brabevex.I2cApi.DotNet {
             if(msgs.Count != 1) return null;
             ParsedTraceData msg = msgs[0] as ParsedTraceData;
             if(msg == null) return null;
-            if(msg.data.Count != 0) return null;
-            if(msg.start_cond == false) return null;
-            if(msg.stop_cond == false) return null;
+            if(msg.Data.Length != 0) return null;
+            if(msg.StartCond == false) return null;
+            if(msg.StopCond == false) return null;
             SmbTracerMessageQuickCommand mess = new SmbTracerMessageQuickCommand();
-            switch(msg.data_direction) {
+            switch(msg.Direction) {
             case ParsedTraceData.DataDirection.DIRECTION_TX: mess.tx_direction = true; break;
             case ParsedTraceData.DataDirection.DIRECTION_RX: mess.tx_direction = false; break;
             default: return null;
@@ -111,16 +111,16 @@ namespace brabevex.I2cApi.DotNet {
             if(msg.NumberOfAckDataBytes < 1) return null;
             // One data byte plus an optional PEC byte; a third byte makes the packet something
             // other than a send byte.
-            if((msg.data.Count >= 1) && (msg.data.Count <= 2)) {
+            if((msg.Data.Length >= 1) && (msg.Data.Length <= 2)) {
                 SmbTracerMessageSendByte mess = new SmbTracerMessageSendByte();
-                mess.data_byte = msg.data[0];
+                mess.data_byte = msg.Data[0];
                 // PEC status order: no second byte means no PEC; a PEC byte that was not
                 // acknowledged is a NACK; only a fully acknowledged PEC is checked.
-                if(msg.data.Count == 1) {
+                if(msg.Data.Length == 1) {
                     mess.pec = SmbTracerMessage.Pec.PEC_NOT_AVAILABLE;
                 } else if(msg.NumberOfAckDataBytes < 2) {
                     mess.pec = SmbTracerMessage.Pec.PEC_NACK;
-                } else if(IsPecOk(msg) == true) {
+                } else if(IrdTraceRegisterParserSmb.IsPecOk(msg) == true) {
                     mess.pec = SmbTracerMessage.Pec.PEC_OK;
                 } else {
                     mess.pec = SmbTracerMessage.Pec.PEC_CHECKSUM_ERROR;
@@ -137,14 +137,14 @@ namespace brabevex.I2cApi.DotNet {
             ParsedTraceData msg = msgs[0] as ParsedTraceData;
             if(msg == null) return null;
             if(msg.NumberOfAckDataBytes < 1) return null;
-            if((msg.data.Count >= 1) && (msg.data.Count <= 2)) {
+            if((msg.Data.Length >= 1) && (msg.Data.Length <= 2)) {
                 SmbTracerMessageReceiveByte mess = new SmbTracerMessageReceiveByte();
-                mess.data_byte = msg.data[0];
-                if(msg.data.Count == 1) {
+                mess.data_byte = msg.Data[0];
+                if(msg.Data.Length == 1) {
                     mess.pec = SmbTracerMessage.Pec.PEC_NOT_AVAILABLE;
                 } else if(msg.NumberOfAckDataBytes < 2) {
                     mess.pec = SmbTracerMessage.Pec.PEC_NACK;
-                } else if(IsPecOk(msg) == true) {
+                } else if(IrdTraceRegisterParserSmb.IsPecOk(msg) == true) {
                     mess.pec = SmbTracerMessage.Pec.PEC_OK;
                 } else {
                     mess.pec = SmbTracerMessage.Pec.PEC_CHECKSUM_ERROR;
@@ -162,18 +162,18 @@ namespace brabevex.I2cApi.DotNet {
             if(msg == null) return null;
             if(msg.NumberOfAckDataBytes < 2) return null;
             // Command and data byte, plus an optional PEC byte.
-            if((msg.data.Count >= 2) && (msg.data.Count <= 3)) {
+            if((msg.Data.Length >= 2) && (msg.Data.Length <= 3)) {
                 SmbTracerMessageWriteByte mess = new SmbTracerMessageWriteByte();
-                byte data0 = msg.data[0];
+                byte data0 = msg.Data[0];
                 mess.command = data0;
                 // Yields null when the command has no registered name.
                 mess.command_name = m_cmd2type[data0];
-                mess.data_byte = msg.data[1];
-                if(msg.data.Count == 2) {
+                mess.data_byte = msg.Data[1];
+                if(msg.Data.Length == 2) {
                     mess.pec = SmbTracerMessage.Pec.PEC_NOT_AVAILABLE;
                 } else if(msg.NumberOfAckDataBytes < 3) {
                     mess.pec = SmbTracerMessage.Pec.PEC_NACK;
-                } else if(IsPecOk(msg) == true) {
+                } else if(IrdTraceRegisterParserSmb.IsPecOk(msg) == true) {
                     mess.pec = SmbTracerMessage.Pec.PEC_OK;
                 } else {
                     mess.pec = SmbTracerMessage.Pec.PEC_CHECKSUM_ERROR;
@@ -194,21 +194,21 @@ namespace brabevex.I2cApi.DotNet {
             ParsedTraceData msg_command = msgs[0] as ParsedTraceData;
             if(msg_command == null) return null;
             if(msg_command.NumberOfAckDataBytes != 1) return null;
-            if(msg_command.data.Count != 1) return null;
-            byte command = msg_command.data[0];
+            if(msg_command.Data.Length != 1) return null;
+            byte command = msg_command.Data[0];
             mess.command = command;
             mess.command_name = m_cmd2type[command];
 
             ParsedTraceData msg = msgs[1] as ParsedTraceData;
             if(msg == null) return null;
             if(msg.NumberOfAckDataBytes < 1) return null;
-            if((msg.data.Count >= 1) && (msg.data.Count <= 2)) {
-                mess.data_byte = msg.data[0];
-                if(msg.data.Count == 1) {
+            if((msg.Data.Length >= 1) && (msg.Data.Length <= 2)) {
+                mess.data_byte = msg.Data[0];
+                if(msg.Data.Length == 1) {
                     mess.pec = SmbTracerMessage.Pec.PEC_NOT_AVAILABLE;
                 } else if(msg.NumberOfAckDataBytes < 2) {
                     mess.pec = SmbTracerMessage.Pec.PEC_NACK;
-                } else if(IsPecOk(msg_command, msg) == true) {
+                } else if(IrdTraceRegisterParserSmb.IsPecOk(msg_command, msg) == true) {
                     mess.pec = SmbTracerMessage.Pec.PEC_OK;
                 } else {
                     mess.pec = SmbTracerMessage.Pec.PEC_CHECKSUM_ERROR;
@@ -225,18 +225,18 @@ namespace brabevex.I2cApi.DotNet {
             ParsedTraceData msg = msgs[0] as ParsedTraceData;
             if(msg == null) return null;
             if(msg.NumberOfAckDataBytes < 3) return null;
-            if((msg.data.Count >= 3) && (msg.data.Count <= 4)) {
+            if((msg.Data.Length >= 3) && (msg.Data.Length <= 4)) {
                 SmbTracerMessageWriteWord mess = new SmbTracerMessageWriteWord();
-                byte data0 = msg.data[0];
+                byte data0 = msg.Data[0];
                 mess.command = data0;
                 mess.command_name = m_cmd2type[data0];
                 // The word is little endian: low byte first, so bytes 0x34, 0x12 give 0x1234.
-                mess.data_word = (UInt16)(msg.data[1] | (msg.data[2] << 8));
-                if(msg.data.Count == 3) {
+                mess.data_word = (UInt16)(msg.Data[1] | (msg.Data[2] << 8));
+                if(msg.Data.Length == 3) {
                     mess.pec = SmbTracerMessage.Pec.PEC_NOT_AVAILABLE;
                 } else if(msg.NumberOfAckDataBytes < 4) {
                     mess.pec = SmbTracerMessage.Pec.PEC_NACK;
-                } else if(IsPecOk(msg) == true) {
+                } else if(IrdTraceRegisterParserSmb.IsPecOk(msg) == true) {
                     mess.pec = SmbTracerMessage.Pec.PEC_OK;
                 } else {
                     mess.pec = SmbTracerMessage.Pec.PEC_CHECKSUM_ERROR;
@@ -252,21 +252,21 @@ namespace brabevex.I2cApi.DotNet {
             ParsedTraceData msg_command = msgs[0] as ParsedTraceData;
             if(msg_command == null) return null;
             if(msg_command.NumberOfAckDataBytes != 1) return null;
-            if(msg_command.data.Count != 1) return null;
-            byte command = msg_command.data[0];
+            if(msg_command.Data.Length != 1) return null;
+            byte command = msg_command.Data[0];
             mess.command = command;
             mess.command_name = m_cmd2type[command];
 
             ParsedTraceData msg = msgs[1] as ParsedTraceData;
             if(msg == null) return null;
             if(msg.NumberOfAckDataBytes < 2) return null;
-            if((msg.data.Count >= 2) && (msg.data.Count <= 3)) {
-                mess.data_word = (UInt16)(msg.data[0] | (msg.data[1] << 8));
-                if(msg.data.Count == 2) {
+            if((msg.Data.Length >= 2) && (msg.Data.Length <= 3)) {
+                mess.data_word = (UInt16)(msg.Data[0] | (msg.Data[1] << 8));
+                if(msg.Data.Length == 2) {
                     mess.pec = SmbTracerMessage.Pec.PEC_NOT_AVAILABLE;
                 } else if(msg.NumberOfAckDataBytes < 3) {
                     mess.pec = SmbTracerMessage.Pec.PEC_NACK;
-                } else if(IsPecOk(msg_command, msg) == true) {
+                } else if(IrdTraceRegisterParserSmb.IsPecOk(msg_command, msg) == true) {
                     mess.pec = SmbTracerMessage.Pec.PEC_OK;
                 } else {
                     mess.pec = SmbTracerMessage.Pec.PEC_CHECKSUM_ERROR;
@@ -284,22 +284,22 @@ namespace brabevex.I2cApi.DotNet {
             // The write half holds the command plus a two-byte argument, and no PEC, since the PEC
             // is sent only at the end of the read half.
             if(msg_command.NumberOfAckDataBytes != 3) return null;
-            if(msg_command.data.Count != 3) return null;
-            byte command = msg_command.data[0];
+            if(msg_command.Data.Length != 3) return null;
+            byte command = msg_command.Data[0];
             mess.command = command;
             mess.command_name = m_cmd2type[command];
-            mess.data_word = (UInt16)(msg_command.data[1] | (msg_command.data[2] << 8));
+            mess.data_word = (UInt16)(msg_command.Data[1] | (msg_command.Data[2] << 8));
 
             ParsedTraceData msg = msgs[1] as ParsedTraceData;
             if(msg == null) return null;
             if(msg.NumberOfAckDataBytes < 2) return null;
-            if((msg.data.Count >= 2) && (msg.data.Count <= 3)) {
-                mess.result_word = (UInt16)(msg.data[0] | (msg.data[1] << 8));
-                if(msg.data.Count == 2) {
+            if((msg.Data.Length >= 2) && (msg.Data.Length <= 3)) {
+                mess.result_word = (UInt16)(msg.Data[0] | (msg.Data[1] << 8));
+                if(msg.Data.Length == 2) {
                     mess.pec = SmbTracerMessage.Pec.PEC_NOT_AVAILABLE;
                 } else if(msg.NumberOfAckDataBytes < 3) {
                     mess.pec = SmbTracerMessage.Pec.PEC_NACK;
-                } else if(IsPecOk(msg_command, msg) == true) {
+                } else if(IrdTraceRegisterParserSmb.IsPecOk(msg_command, msg) == true) {
                     mess.pec = SmbTracerMessage.Pec.PEC_OK;
                 } else {
                     mess.pec = SmbTracerMessage.Pec.PEC_CHECKSUM_ERROR;
@@ -317,8 +317,8 @@ namespace brabevex.I2cApi.DotNet {
             if(msg == null) return null;
             // Byte 0 is the command and byte 1 the block byte count; both must be present before
             // the count can be read.
-            if(msg.data.Count < 2) return null;
-            int data_size = msg.data[1];
+            if(msg.Data.Length < 2) return null;
+            int data_size = msg.Data[1];
             // Unsigned wrap-around checks 1 to 32 in one comparison: a count of 0 becomes
             // 0xFFFFFFFF and fails.
             if(((UInt32)(data_size - 1)) <= (32 - 1)) {
@@ -328,17 +328,17 @@ namespace brabevex.I2cApi.DotNet {
                 if(msg.NumberOfAckDataBytes < min_ack) return null;
                 int max_total_bytes = data_size + 3;
                 // More bytes than command, count, payload and PEC cannot belong to this block.
-                if(msg.data.Count > max_total_bytes) return null;
+                if(msg.Data.Length > max_total_bytes) return null;
                 SmbTracerMessageBlockWrite mess = new SmbTracerMessageBlockWrite();
-                byte command = msg.data[0];
+                byte command = msg.Data[0];
                 mess.command = command;
                 mess.command_name = m_cmd2type[command];
-                for(int i = 0; i < data_size; ++i) mess.data.Add(msg.data[i + 2]);
-                if(msg.data.Count == min_ack) {
+                for(int i = 0; i < data_size; ++i) mess.data.Add(msg.Data[i + 2]);
+                if(msg.Data.Length == min_ack) {
                     mess.pec = SmbTracerMessage.Pec.PEC_NOT_AVAILABLE;
                 } else if(msg.NumberOfAckDataBytes < max_total_bytes) {
                     mess.pec = SmbTracerMessage.Pec.PEC_NACK;
-                } else if(IsPecOk(msg) == true) {
+                } else if(IrdTraceRegisterParserSmb.IsPecOk(msg) == true) {
                     mess.pec = SmbTracerMessage.Pec.PEC_OK;
                 } else {
                     mess.pec = SmbTracerMessage.Pec.PEC_CHECKSUM_ERROR;
@@ -354,28 +354,28 @@ namespace brabevex.I2cApi.DotNet {
             ParsedTraceData msg_command = msgs[0] as ParsedTraceData;
             if(msg_command == null) return null;
             if(msg_command.NumberOfAckDataBytes != 1) return null;
-            if(msg_command.data.Count != 1) return null;
-            byte command = msg_command.data[0];
+            if(msg_command.Data.Length != 1) return null;
+            byte command = msg_command.Data[0];
             mess.command = command;
             mess.command_name = m_cmd2type[command];
 
             ParsedTraceData msg = msgs[1] as ParsedTraceData;
             if(msg == null) return null;
-            if(msg.data.Count < 1) return null;
+            if(msg.Data.Length < 1) return null;
             // In a block read the count is the first byte the device returns; for a count of 4, 5
             // bytes are needed without PEC and 6 with.
-            int data_size = msg.data[0];
+            int data_size = msg.Data[0];
             if(((UInt32)(data_size - 1)) <= (32 - 1)) {
                 int min_ack = data_size + 1;
                 if(msg.NumberOfAckDataBytes < min_ack) return null;
                 int max_total_bytes = data_size + 2;
-                if(msg.data.Count > max_total_bytes) return null;
-                for(int i = 0; i < data_size; ++i) mess.data.Add(msg.data[i + 1]);
-                if(msg.data.Count == min_ack) {
+                if(msg.Data.Length > max_total_bytes) return null;
+                for(int i = 0; i < data_size; ++i) mess.data.Add(msg.Data[i + 1]);
+                if(msg.Data.Length == min_ack) {
                     mess.pec = SmbTracerMessage.Pec.PEC_NOT_AVAILABLE;
                 } else if(msg.NumberOfAckDataBytes < max_total_bytes) {
                     mess.pec = SmbTracerMessage.Pec.PEC_NACK;
-                } else if(IsPecOk(msg_command, msg) == true) {
+                } else if(IrdTraceRegisterParserSmb.IsPecOk(msg_command, msg) == true) {
                     mess.pec = SmbTracerMessage.Pec.PEC_OK;
                 } else {
                     mess.pec = SmbTracerMessage.Pec.PEC_CHECKSUM_ERROR;
@@ -390,22 +390,22 @@ namespace brabevex.I2cApi.DotNet {
             SmbTracerMessageBlockWriteRead mess = new SmbTracerMessageBlockWriteRead();
             ParsedTraceData msg_command = msgs[0] as ParsedTraceData;
             if(msg_command == null) return null;
-            if(msg_command.data.Count < 2) return null;
+            if(msg_command.Data.Length < 2) return null;
             // The write half carries its own count and payload. This count is a byte, so +2 and +3
             // are computed as int and cannot wrap.
-            byte data_size_command = msg_command.data[1];
+            byte data_size_command = msg_command.Data[1];
             if(data_size_command == 0) return null;
             if(msg_command.NumberOfAckDataBytes < (data_size_command + 2)) return null;
-            if(msg_command.data.Count > (data_size_command + 3)) return null;
-            byte command = msg_command.data[0];
+            if(msg_command.Data.Length > (data_size_command + 3)) return null;
+            byte command = msg_command.Data[0];
             mess.command = command;
             mess.command_name = m_cmd2type[command];
-            for(int i = 0; i < data_size_command; ++i) mess.data.Add(msg_command.data[i + 2]);
+            for(int i = 0; i < data_size_command; ++i) mess.data.Add(msg_command.Data[i + 2]);
 
             ParsedTraceData msg = msgs[1] as ParsedTraceData;
             if(msg == null) return null;
-            if(msg.data.Count < 1) return null;
-            byte data_size = msg.data[0];
+            if(msg.Data.Length < 1) return null;
+            byte data_size = msg.Data[0];
             if(data_size == 0) return null;
             // Both payloads together may not exceed 32 bytes; for instance 20 written and 12 read
             // passes, but 20 and 13 fails.
@@ -413,15 +413,15 @@ namespace brabevex.I2cApi.DotNet {
             int min_ack = data_size + 1;
             if(msg.NumberOfAckDataBytes < min_ack) return null;
             int max_total_bytes = data_size + 2;
-            if(msg.data.Count > max_total_bytes) return null;
+            if(msg.Data.Length > max_total_bytes) return null;
             // The read payload is appended after the written one, so mess.data holds both in bus
             // order.
-            for(int i = 0; i < data_size; ++i) mess.data.Add(msg.data[i + 1]);
-            if(msg.data.Count == min_ack) {
+            for(int i = 0; i < data_size; ++i) mess.data.Add(msg.Data[i + 1]);
+            if(msg.Data.Length == min_ack) {
                 mess.pec = SmbTracerMessage.Pec.PEC_NOT_AVAILABLE;
             } else if(msg.NumberOfAckDataBytes < max_total_bytes) {
                 mess.pec = SmbTracerMessage.Pec.PEC_NACK;
-            } else if(IsPecOk(msg_command, msg) == true) {
+            } else if(IrdTraceRegisterParserSmb.IsPecOk(msg_command, msg) == true) {
                 mess.pec = SmbTracerMessage.Pec.PEC_OK;
             } else {
                 mess.pec = SmbTracerMessage.Pec.PEC_CHECKSUM_ERROR;
@@ -465,6 +465,14 @@ namespace brabevex.I2cApi.DotNet {
             }
             public int Count { get { return m_mapping.Count; } }
             /// <summary>
+            /// Returns the type registered for the command, or null when the command is not mapped.
+            /// </summary>
+            public MessageType? GetMessageType(byte command) {
+                Object type = m_mapping[command];
+                if(type == null) return null;
+                return (MessageType)type;
+            }
+            /// <summary>
             /// The indexer is renamed so that it does not clash with a default Item member in other
             /// .NET languages.
             /// </summary>
@@ -477,6 +485,35 @@ namespace brabevex.I2cApi.DotNet {
                 }
             }
         }
+        /// <summary>
+        /// Interprets the packets of one transfer (a single packet, or the TX and RX packet of a
+        /// combined transfer) as an SMBus message. A transfer without data is a quick command and a
+        /// lone RX packet a receive byte; any other transfer starts with a command byte, whose type
+        /// in the map selects the protocol (a BYTE command sent alone is a send byte). Returns null
+        /// when the command is not mapped or the packets do not fit its type.
+        /// </summary>
+        public SmbTracerMessage Interpret(ArrayList msgs) {
+            SmbTracerMessage mess = InterpretQuickCommand(msgs);
+            if(mess == null) mess = InterpretReceiveByte(msgs);
+            if(mess != null) return mess;
+            int command = GetCommand(msgs);
+            if(command < 0) return null;
+            MessageType? type = m_cmd2type.GetMessageType((byte)command);
+            if(type == null) return null;
+            bool combined = (msgs.Count == 2);
+            switch(type.Value) {
+            case MessageType.BYTE:
+                if(combined) return InterpretReadByte(msgs);
+                mess = InterpretWriteByte(msgs);
+                return (mess != null) ? mess : InterpretSendByte(msgs);
+            case MessageType.WORD: return combined ? InterpretReadWord(msgs) : InterpretWriteWord(msgs);
+            case MessageType.PROCESS_CALL: return InterpretProcessCall(msgs);
+            case MessageType.BLOCK: return combined ? InterpretBlockRead(msgs) : InterpretBlockWrite(msgs);
+            case MessageType.BLOCK_PROCESS_CALL: return InterpretBlockWriteRead(msgs);
+            }
+            return null;
+        }
+
         /// <summary>
         /// Works on a private copy, so later changes to the caller's map do not affect this parser.
         /// </summary>

@@ -33,6 +33,12 @@ namespace brabevex.I2cApi.DotNet
     }
     public sealed class SmbTracerMessageBlockWriteRead : SmbTracerMessageCmd
     {
+        /// <summary>
+        /// The written block, followed by the block the device returned.
+        /// </summary>
+        public ArrayListByte data = new ArrayListByte();
+        public ArrayListByte data_result = new ArrayListByte();
+
         public override object Clone()
         {
             SmbTracerMessageBlockWriteRead ret;
@@ -41,10 +47,10 @@ namespace brabevex.I2cApi.DotNet
             ret.command = base.command;
             ret.command_name = base.command_name.Clone() as string;
             ret.pec = base.pec;
-            ret.data = (ArrayListByte)(base.data.Clone());
+            ret.data = (ArrayListByte)(this.data.Clone());
             // The reply bytes are cloned alongside the written data, so the copy does not share
             // either list with this message.
-            ret.data_result = (ArrayListByte)(base.data_result.Clone());
+            ret.data_result = (ArrayListByte)(this.data_result.Clone());
 
             return ret;
         }

@@ -8,9 +8,94 @@ namespace brabevex.I2cApi.DotNet
     public abstract partial class SmbTracerMessage : System.ICloneable
     {
         /// <summary>
+        /// The SMBus protocol a message was interpreted as.
+        /// </summary>
+        public enum MessageType
+        {
+            QUICK_COMMAND,
+            SEND_BYTE,
+            RECEIVE_BYTE,
+            WRITE_BYTE,
+            READ_BYTE,
+            WRITE_WORD,
+            READ_WORD,
+            PROCESS_CALL,
+            BLOCK_WRITE,
+            BLOCK_READ,
+            BLOCK_WRITE_READ_PROCESS_CALL
+        }
+
+        /// <summary>
+        /// State of the packet error code byte at the end of the message.
+        /// </summary>
+        public enum Pec
+        {
+            PEC_NOT_AVAILABLE,
+            PEC_NACK,
+            PEC_CHECKSUM_ERROR,
+            PEC_OK
+        }
+
+        public Pec pec;
+
+        /// <summary>
         /// Prevent instantiation.
         /// </summary>
         public SmbTracerMessage() { }
+
+        /// <summary>
+        /// Clone method.
+        /// </summary>
+        public abstract System.Object Clone();
+
+        /// <summary>
+        /// Gets the message type.
+        /// </summary>
+        public abstract MessageType Type { get; }
+    }
+
+    /// <summary>
+    /// Base of the SMBus messages that carry one data byte and no command.
+    /// </summary>
+    public abstract class SmbTracerMessageByte : SmbTracerMessage
+    {
+        public byte data_byte;
+    }
+
+    /// <summary>
+    /// Base of the SMBus messages that start with a command byte.
+    /// </summary>
+    public abstract class SmbTracerMessageCmd : SmbTracerMessage
+    {
+        public byte command;
+        /// <summary>
+        /// Name of the command from the parser's map; null when it has none.
+        /// </summary>
+        public String command_name;
+    }
+
+    /// <summary>
+    /// Base of the SMBus messages with a command and one data byte.
+    /// </summary>
+    public abstract class SmbTracerMessageCmdByte : SmbTracerMessageCmd
+    {
+        public byte data_byte;
+    }
+
+    /// <summary>
+    /// Base of the SMBus messages with a command and one data word.
+    /// </summary>
+    public abstract class SmbTracerMessageCmdWord : SmbTracerMessageCmd
+    {
+        public UInt16 data_word;
+    }
+
+    /// <summary>
+    /// Base of the SMBus messages with a command and a data block.
+    /// </summary>
+    public abstract class SmbTracerMessageCmdBlock : SmbTracerMessageCmd
+    {
+        public ArrayListByte data = new ArrayListByte();
     }
 
     /// <summary>
@@ -18,6 +103,11 @@ namespace brabevex.I2cApi.DotNet
     /// </summary>
     public sealed partial class SmbTracerMessageQuickCommand : SmbTracerMessage
     {
+        /// <summary>
+        /// True when the direction bit of the address byte is write.
+        /// </summary>
+        public bool tx_direction;
+
         /// <summary>
         /// Clone method.
         /// </summary>
@@ -205,6 +295,15 @@ namespace brabevex.I2cApi.DotNet
     /// </summary>
     public sealed partial class SmbTracerMessageProcessCall : SmbTracerMessageCmd
     {
+        /// <summary>
+        /// The word sent with the command.
+        /// </summary>
+        public UInt16 data_word;
+        /// <summary>
+        /// The word the device returned.
+        /// </summary>
+        public UInt16 result_word;
+
         /// <summary>
         /// Clone method.
         /// </summary>
