@@ -126,7 +126,7 @@ namespace brabevex.I2cApi.DotNet
 		/// @param[in,out] crc     new CRC value updated according to data
 		/// 
 		/// @return void
-		private void CalculateCrc8(Byte data, ref Byte crc)
+		private static void CalculateCrc8(Byte data, ref Byte crc)
 		{
 			/* Using lookup table based implementation */
 			crc = CRC_TABLE[crc ^ data];
@@ -145,7 +145,7 @@ namespace brabevex.I2cApi.DotNet
 		/// 
 		/// @return bool
 		[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-		private Boolean IsPecOk(ParsedTraceData tx_msg, ParsedTraceData rx_msg)
+		internal static Boolean IsPecOk(ParsedTraceData tx_msg, ParsedTraceData rx_msg)
 		{
 			// The checksum starts from 0 and must be fed every byte in bus order, address bytes
 			// included. Reordering or skipping a byte changes the result.
@@ -190,7 +190,7 @@ namespace brabevex.I2cApi.DotNet
 		/// 
 		/// @return bool
 		[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
-		private Boolean IsPecOk(ParsedTraceData msg)
+		internal static Boolean IsPecOk(ParsedTraceData msg)
 		{
 			// Same scheme as the combined check, but with a single address byte whose bit 0
 			// follows the message direction: 0xA0 for a Tx message to 0x50, 0xA1 otherwise.
