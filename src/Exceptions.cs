@@ -767,6 +767,10 @@ namespace brabevex.I2cApi.DotNet
     internal
     ExceptionMasterSmbInvalidSize(CException* exp) :
       base(UnmanagedStrings.ToString((byte*)exp->Description)) { }
+
+    internal
+    ExceptionMasterSmbInvalidSize() :
+      base("An SMBus block holds 255 bytes at most.") { }
   }
 
   /// <summary>
