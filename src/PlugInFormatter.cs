@@ -54,10 +54,10 @@ namespace brabevex.I2cApi.DotNet {
         /// Appends the text at the end of the box in the given font.
         /// </summary>
         private void Output(String text, Font font) {
-            m_result.SelectionStart = m_result.TextLength;
-            m_result.SelectionLength = 0;
+            int start = m_result.TextLength;
+            m_result.AppendText(text);
+            m_result.Select(start, m_result.TextLength - start);
             m_result.SelectionFont = font;
-            m_result.SelectedText = text;
         }
 
         /// <summary>
