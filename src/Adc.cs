@@ -95,6 +95,48 @@ namespace brabevex.I2cApi.DotNet {
 		
 		#region Methods
 		
+		/// <summary>
+		/// Wraps the ADC of a board; the board owns the CAdc.
+		/// </summary>
+		internal unsafe Adc( CAdc* adc ) {
+			
+			m_adc = adc;
+			m_adc_data_unmanaged = (SAdcData*) Module1.@new( (ulong) sizeof( SAdcData ) );
+			
+			// The first 8 bytes of each completion object hold a GCHandle of this wrapper.
+			m_convert_sampling_completion = (ConvertSamplingCompletion*) Module1.@new( (ulong) sizeof( ConvertSamplingCompletion ) );
+			*(long*) m_convert_sampling_completion = GCHandle.ToIntPtr( GCHandle.Alloc( this ) ).ToInt64();
+			Module1.afs( m_adc, (long) m_convert_sampling_completion, 1 );
+			
+			m_convert_transmission_completion = (ConvertTransmissionCompletion*) Module1.@new( (ulong) sizeof( ConvertTransmissionCompletion ) );
+			*(long*) m_convert_transmission_completion = GCHandle.ToIntPtr( GCHandle.Alloc( this ) ).ToInt64();
+			Module1.afu( m_adc, (long) m_convert_transmission_completion, 1 );
+			
+		}
+		
+		/// <summary>
+		/// Starts a capture of SCL and SDA at the SamplingRate (0: the board's first rate) with the
+		/// Pretrigger of adc_data. Once done, adc_data holds the capture, which is also added to
+		/// AdcDataResultList, and SamplingCompletion and TransmissionCompletion are raised.
+		/// </summary>
+		public unsafe void TransferData( AdcData adc_data ) {
+			
+			CheckDisposed();
+			m_adc_data_unmanaged->sampling_rate = adc_data.SamplingRate;
+			m_adc_data_unmanaged->pretrigger = adc_data.Pretrigger;
+			try {
+				
+				Module1.AdcTransferData( m_adc, m_adc_data_unmanaged );
+				
+			} catch ( NativeException e ) {
+				
+				throw ExceptionMapping.ToManaged( e );
+				
+			}
+			m_adc_data = adc_data;
+			
+		}
+		
 		public void TransferData() {
 			
 			// Each call passes a new AdcData, so no instance is shared between transfers.
@@ -145,6 +187,31 @@ namespace brabevex.I2cApi.DotNet {
 				eh( value0, value1 );
 				
 			}
+			
+		}
+		
+		/// <summary>
+		/// The capture has reached the host: it is copied into the AdcData of TransferData and
+		/// into AdcDataResultList, then TransmissionCompletion is raised.
+		/// </summary>
+		internal unsafe void OnTransmissionCompletion() {
+			
+			SAdcData* data = m_adc_data_unmanaged;
+			m_adc_data.TimestampStart = data->timestamp_start;
+			m_adc_data.TimestampStop = data->timestamp_stop;
+			m_adc_data.DataMax = data->data_max;
+			m_adc_data.SamplingRate = data->sampling_rate;
+			m_adc_data.Pretrigger = data->pretrigger;
+			m_adc_data.DataScl = new byte[ data->count ];
+			m_adc_data.DataSda = new byte[ data->count ];
+			Marshal.Copy( new IntPtr( data->data_scl ), m_adc_data.DataScl, 0, (int) data->count );
+			Marshal.Copy( new IntPtr( data->data_sda ), m_adc_data.DataSda, 0, (int) data->count );
+			if ( m_adc_data_list != null ) {
+				
+				m_adc_data_list.Add( m_adc_data );
+				
+			}
+			raise_TransmissionCompletion( this, EventArgs.Empty );
 			
 		}
 		

@@ -96,6 +96,39 @@ public sealed partial class AdcDataList : IReadOnlyList<AdcData>, IDisposable
         return v;
     }
 
+    /// <summary>
+    /// Appends a capture; its SDA and SCL samples go into two new temporary files.
+    /// </summary>
+    internal void Add(AdcData adc_data)
+    {
+        InternalItem item = new InternalItem();
+        item.file_name_sda = Path.GetTempFileName();
+        File.WriteAllBytes(item.file_name_sda, adc_data.DataSda);
+        item.file_name_scl = Path.GetTempFileName();
+        File.WriteAllBytes(item.file_name_scl, adc_data.DataScl);
+        item.timestamp_start = adc_data.TimestampStart;
+        item.timestamp_stop = adc_data.TimestampStop;
+        item.data_max = adc_data.DataMax;
+        item.sampling_rate = adc_data.SamplingRate;
+        item.pretrigger = adc_data.Pretrigger;
+        m_data.Add(item);
+    }
+
+    /// <summary>
+    /// Removes count captures from index on and deletes their files. The cache is emptied, as the
+    /// positions of the later items change.
+    /// </summary>
+    public void RemoveRange(int index, int count)
+    {
+        foreach (InternalItem item in m_data.GetRange(index, count))
+        {
+            File.Delete(item.file_name_sda);
+            File.Delete(item.file_name_scl);
+        }
+        m_data.RemoveRange(index, count);
+        m_cache.Clear();
+    }
+
     public void RemoveAt(int index)
     {
         this.RemoveRange(index, /*count =*/ 1);
@@ -122,6 +155,14 @@ public sealed partial class AdcDataList : IReadOnlyList<AdcData>, IDisposable
         get
         {
             return m_data[index].pretrigger;
+        }
+    }
+
+    AdcData IReadOnlyList<AdcData>.this[int index]
+    {
+        get
+        {
+            return get_Item(index);
         }
     }
 
