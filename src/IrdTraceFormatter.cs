@@ -727,7 +727,7 @@ namespace brabevex.I2cApi.DotNet
 		private void GetI2cAddressOfRawSubMsg(ParsedTraceData sub_msg, RawSubMessage result)
 		{
 			bool true_that = true;
-			if (sub_msg.AddressStatus == ParsedTraceData.I2cAddressStatus.I2C_ADDRESS_NONE)
+			if (sub_msg.AddressStatus == ParsedTraceData.I2cAddressStatus.I2C_ADDRESS_NOT_AVAILABLE)
 			{
 				result.I2cAddr = "";
 				result.I2cAddrType = "";
@@ -813,7 +813,7 @@ namespace brabevex.I2cApi.DotNet
 
 			switch (sub_msg.Error)
 			{
-				case (ParsedTraceDataError.ErrorType.PROTOCOL_ERROR):
+				case (ParsedTraceDataError.ErrorType.I2C_PROTOCOL_ERROR):
 					result.Status = "ERR";
 					result.ErrorDescription = "I2C Protocol Error";
 					break;
@@ -847,7 +847,7 @@ namespace brabevex.I2cApi.DotNet
 
 			switch (sub_msg.AddressStatus)
 			{
-				case (ParsedTraceData.I2cAddressStatus.I2C_ADDRESS_NONE):
+				case (ParsedTraceData.I2cAddressStatus.I2C_ADDRESS_NOT_AVAILABLE):
 					// A transfer without an address is flagged as an error unless it is high
 					// speed. No address is expected there, which appears to be the high-speed
 					// master code case.
@@ -928,7 +928,7 @@ namespace brabevex.I2cApi.DotNet
 
 			switch (sub_msg.Speed)
 			{
-				case (ParsedTraceData.BusSpeed.LOW_SPEED):
+				case (ParsedTraceData.BusSpeed.FULL_SPEED):
 					result.Speed = "LS";
 					break;
 
@@ -941,7 +941,7 @@ namespace brabevex.I2cApi.DotNet
 					break;
 			}
 
-			result.DataLength = Convert.ToString(sub_msg.Data.Length);
+			result.DataLength = System.Convert.ToString(sub_msg.Data.Length);
 			result.Data = GetDataOfRawSubMsg(sub_msg);
 			GetI2cAddressOfRawSubMsg(sub_msg, result);
 
@@ -1214,7 +1214,7 @@ namespace brabevex.I2cApi.DotNet
 			/* pec */
 			switch (msg.SmBusPec)
 			{
-				case IrdTraceRegisterData.Pec.PEC_NONE:
+				case IrdTraceRegisterData.Pec.PEC_NA:
 					result.PecStatus = "";
 					break;
 				case IrdTraceRegisterData.Pec.PEC_OK:
@@ -1431,7 +1431,7 @@ namespace brabevex.I2cApi.DotNet
 					}
 
 				case IrdTraceValueError.Type.TYPE_VALUE:
-					if (msg.ErrorValue == IrdTraceValueError.ErrorValue.VALUE_INCOMPLETE)
+					if (msg.ErrorValue == IrdTraceValueError.Error.ERROR_VALUE_INCOMPLETE)
 					{
 						result.ErrorDescription = "Value Incomplete";
 					}
@@ -1470,7 +1470,7 @@ namespace brabevex.I2cApi.DotNet
 			/* pec */
 			switch (msg.SmBusPec)
 			{
-				case IrdTraceValueData.Pec.PEC_NONE:
+				case IrdTraceValueData.Pec.PEC_NA:
 					result.PecStatus = "";
 					break;
 				case IrdTraceValueData.Pec.PEC_OK:

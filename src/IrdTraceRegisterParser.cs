@@ -157,7 +157,7 @@ namespace brabevex.I2cApi.DotNet
                     }
                     switch (error.Error)
                     {
-                        case (ParsedTraceDataError.ErrorType.I2C_DRIVER_BUS_ERROR): // protocol error
+                        case (ParsedTraceDataError.ErrorType.I2C_PROTOCOL_ERROR): // protocol error
                             // set to parse errors
                             IrdTraceRegisterError id_protocol_error = new IrdTraceRegisterError(IrdTraceRegisterError.Error.ERROR_I2C_PROTOCOL,
                                 new I2cAddress(), ParsedTraceData.I2cAddressComplete.I2C_ADDRESS_MISSING);
@@ -201,7 +201,7 @@ namespace brabevex.I2cApi.DotNet
                 ParsedTraceData b = a as ParsedTraceData;
                 if (b != null)
                 {
-                    if (b.AddressStatus != ParsedTraceData.I2cAddressComplete.I2C_ADDRESS_MISSING)
+                    if (b.AddressComplete != ParsedTraceData.I2cAddressComplete.I2C_ADDRESS_MISSING)
                     {
                         if (m_ird_map.Contains(b.Address))
                         {

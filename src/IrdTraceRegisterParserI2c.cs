@@ -349,6 +349,102 @@ namespace brabevex.I2cApi.DotNet
             }
         }
 
+        /// <summary>
+        /// Reads from the device's current register pointer: set by a Tx part before, or found by
+        /// SearchAddrPointer in earlier messages (not when combined_msg_index is -1).
+        /// </summary>
+        private void ParseRxSubmessage(ParsedTraceData msg, List<IrdTraceRegisterDataBase> results, int combined_msg_index)
+        {
+            if (msg.AddressComplete != ParsedTraceData.I2cAddressComplete.I2C_ADDRESS_COMPLETE)
+            {
+                throw new IrdTraceRegisterError(IrdTraceRegisterError.Error.ERROR_I2C_ADDRESS, msg.Address, msg.AddressComplete);
+            }
+
+            if (msg.AddressStatus != ParsedTraceData.I2cAddressStatus.I2C_ADDRESS_OK)
+            {
+                throw new IrdTraceRegisterError(IrdTraceRegisterError.Error.ERROR_I2C_ADDRESS, msg.Address, msg.AddressComplete);
+            }
+
+            IrdDevice ird_device = m_ird_map.Contains(msg.Address) ? m_ird_map.GetIrdDevice(msg.Address) : null;
+            if (ird_device == null)
+            {
+                throw new IrdTraceRegisterError(IrdTraceRegisterError.Error.ERROR_IRD_DESCRIPTION_NA, msg.Address, msg.AddressComplete);
+            }
+
+            bool is_sendreceive = IsSendReceiveByte(msg, ird_device);
+
+            UInt32 reg = 0;
+            if (!is_sendreceive)
+            {
+                if (!m_current_reg.ContainsKey(msg.Address) && combined_msg_index >= 0)
+                {
+                    SearchAddrPointer(combined_msg_index, msg.Address);
+                }
+
+                if (!m_current_reg.ContainsKey(msg.Address))
+                {
+                    throw new IrdTraceRegisterError(IrdTraceRegisterError.Error.ERROR_SUB_ADDR_UNKNOWN, msg.Address, msg.AddressComplete);
+                }
+                reg = (UInt32)m_current_reg[msg.Address];
+            }
+
+            int current_msg_data_pos = 0;
+            while (current_msg_data_pos < msg.Data.Length)
+            {
+                IrdTraceRegisterData record = new IrdTraceRegisterData();
+
+                record.Address = msg.Address;
+                record.AddressComplete = msg.AddressComplete;
+                record.TransferDirection = IrdTraceRegisterData.Direction.DIRECTION_RX;
+                record.Reg = reg;
+                record.RegIrd = is_sendreceive ? ird_device.GetSendReceiveByteRegister() : ird_device.GetRegisterBySubAddrRead(reg);
+
+                if (record.RegIrd == null)
+                {
+                    throw new IrdTraceRegisterError(IrdTraceRegisterError.Error.ERROR_SUB_ADDR_INVALID, msg.Address, msg.AddressComplete);
+                }
+
+                int current_msg_data_pos_old = current_msg_data_pos;
+                ParseData(msg, record, ref current_msg_data_pos);
+
+                if (results != null)
+                {
+                    results.Add(record);
+                }
+
+                if (is_sendreceive || current_msg_data_pos == current_msg_data_pos_old)
+                {
+                    // no parsing progress, we stop it here
+                    break;
+                }
+
+                if (ird_device.AutoIncrement)
+                {
+                    reg = reg + 1;
+
+                    // handle overflow
+                    if (ird_device.SubAddrWidth == 1)
+                    {
+                        reg &= 0xFF;
+                    }
+                    else if (ird_device.SubAddrWidth == 2)
+                    {
+                        reg &= 0xFFFF;
+                    }
+                }
+            }
+
+            if (results != null && current_msg_data_pos < msg.Data.Length)
+            {
+                results.Add(new IrdTraceRegisterError(IrdTraceRegisterError.Error.ERROR_ADDITIONAL_DATA, msg.Address, msg.AddressComplete));
+            }
+
+            if (!is_sendreceive)
+            {
+                m_current_reg[msg.Address] = reg;
+            }
+        }
+
         private void SearchAddrPointer(int combined_msg_index, I2cAddress i2c_addr)
         {
             ParsedTraceData psd;

@@ -184,7 +184,7 @@ public sealed class ParsedTraceDataError : ParsedTraceDataBase
 
 //-------------------------------------------------------------------------------------------------
 
-public abstract class IrdTraceRegisterDataBase
+public abstract class IrdTraceRegisterDataBase : System.Exception
 {
     private I2cAddress m_i2c_addr;
     private ParsedTraceData.I2cAddressComplete m_i2c_addr_comp;

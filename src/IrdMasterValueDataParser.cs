@@ -1,0 +1,110 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+namespace brabevex.I2cApi.DotNet
+{
+	/// <summary>
+	/// Cuts a value out of the data of its source registers as the IRD model defines it. Each source
+	/// gives the bits from StartBit of StartByte to StopBit of StopByte of its register's data (byte 0
+	/// holds the lowest bits, a StopByte past the data ends at its last byte); the sources are joined
+	/// from the lowest bits up. An integer is then BCD decoded or sign extended and shifted by the
+	/// value's Offset; strings and arrays are cut into elements of ElementWidth bits.
+	/// </summary>
+	internal static class IrdMasterValueDataParser
+	{
+		/// <summary>
+		/// The value as a 32-bit pattern; a signed value comes back sign extended (cast it to int).
+		/// </summary>
+		public static uint ParseUInt32(Dictionary<IrdDevice.Register, byte[]> reg_data, IrdDevice.Value value, IrdDevice ird_device)
+		{
+			List<bool> bits = GetBits(reg_data, value, ird_device);
+			uint result = 0;
+			for (int i = Math.Min(bits.Count, 32) - 1; i >= 0; i--)
+			{
+				result = (result << 1) | (bits[i] ? 1u : 0u);
+			}
+
+			if (value.Bcd)
+			{
+				uint bcd = result;
+				result = 0;
+				for (uint factor = 1; bcd != 0; bcd >>= 4, factor *= 10)
+				{
+					result += (bcd & 0xF) * factor;
+				}
+			}
+			else if (IsSigned(value, ird_device) && bits.Count > 0 && bits.Count < 32 && bits[bits.Count - 1])
+			{
+				result |= uint.MaxValue << bits.Count;
+			}
+
+			if (value.Offset >= 0)
+			{
+				return result << value.Offset;
+			}
+			return IsSigned(value, ird_device) ? (uint)((int)result >> -value.Offset) : result >> -value.Offset;
+		}
+
+		/// <summary>
+		/// One character per element; the string ends at the first zero element.
+		/// </summary>
+		public static string ParseString(Dictionary<IrdDevice.Register, byte[]> reg_data, IrdDevice.Value value, IrdDevice ird_device)
+		{
+			StringBuilder result = new StringBuilder();
+			foreach (byte element in ParseArray(reg_data, value, ird_device))
+			{
+				if (element == 0)
+				{
+					break;
+				}
+				result.Append((char)element);
+			}
+			return result.ToString();
+		}
+
+		/// <summary>
+		/// One byte per element of ElementWidth bits; a last element with fewer bits is dropped.
+		/// </summary>
+		public static byte[] ParseArray(Dictionary<IrdDevice.Register, byte[]> reg_data, IrdDevice.Value value, IrdDevice ird_device)
+		{
+			List<bool> bits = GetBits(reg_data, value, ird_device);
+			int width = value.ElementWidth;
+			byte[] result = new byte[width == 0 ? 0 : bits.Count / width];
+			for (int i = 0; i < result.Length; i++)
+			{
+				for (int bit = width - 1; bit >= 0; bit--)
+				{
+					result[i] = (byte)((result[i] << 1) | (bits[i * width + bit] ? 1 : 0));
+				}
+			}
+			return result;
+		}
+
+		private static bool IsSigned(IrdDevice.Value value, IrdDevice ird_device)
+		{
+			IrdDevice.Type type;
+			ird_device.Types.TryGetValue(value.TypeName, out type);
+			IrdDevice.TypeInt type_int = type as IrdDevice.TypeInt;
+			return value.SignedValue || (type_int != null && type_int.SignedValue);
+		}
+
+		/// <summary>
+		/// All bits of the value's sources, lowest first.
+		/// </summary>
+		private static List<bool> GetBits(Dictionary<IrdDevice.Register, byte[]> reg_data, IrdDevice.Value value, IrdDevice ird_device)
+		{
+			List<bool> bits = new List<bool>();
+			foreach (IrdDevice.Value.Source source in value.Sources)
+			{
+				byte[] data = reg_data[ird_device.Registers[source.Reg]];
+				long stop = (source.StopByte < data.Length) ? source.StopByte * 8L + source.StopBit : data.Length * 8L - 1;
+				for (long bit = source.StartByte * 8L + source.StartBit; bit <= stop; bit++)
+				{
+					bits.Add(((data[bit / 8] >> (int)(bit % 8)) & 1) != 0);
+				}
+			}
+			return bits;
+		}
+	}
+}
