@@ -1,0 +1,194 @@
+// Stand-in for the board's I2C bus and the slave on it (hardware, not in the tree): one
+// simulated bus with a 256-byte memory slave, a simulated clock, and the events every transfer
+// puts on the bus, which the tracer and the ADC stand-ins record.
+namespace brabevex.I2cApi.Cpp
+{
+	using System;
+	using System.Collections.Generic;
+
+	/// <summary>
+	/// Kinds of bus conditions a transfer puts on the simulated bus.
+	/// </summary>
+	public enum SimBusEventKind
+	{
+		START,
+		REPEATED_START,
+		BYTE,
+		STOP
+	}
+
+	/// <summary>
+	/// One bus condition or byte (with its acknowledge bit) at a time of the simulated clock.
+	/// </summary>
+	public struct SimBusEvent
+	{
+		public SimBusEventKind Kind;
+		public ulong TimeNs;
+		public byte Value;
+		public bool Ack;
+		public bool IsAddress;
+	}
+
+	/// <summary>
+	/// One segment of a transfer: the addressed slave, the direction and the data; the results
+	/// are written back by SimBus.Transfer.
+	/// </summary>
+	public class SimSegment
+	{
+		public ushort Address;
+		public bool TenBit;
+		public bool Read;
+		public byte[] TxData;
+		public int RxCount;
+		public bool TxPec;
+		public bool RxPec;
+		public bool AddressAck;
+		public int BytesTransferred;
+		public byte[] RxData;
+	}
+
+	/// <summary>
+	/// Everything one transfer put on the bus.
+	/// </summary>
+	public sealed class SimTransfer
+	{
+		public List<SimBusEvent> Events = new List<SimBusEvent>();
+		public ulong StartNs, StopNs;
+		public uint BitrateHz;
+		public bool Aborted;
+	}
+
+	/// <summary>
+	/// The one simulated I2C bus of the board.
+	/// </summary>
+	public sealed class SimBus
+	{
+		/// <summary>
+		/// 7 bit address of the memory slave; every other address is NACKed.
+		/// </summary>
+		public const ushort MEMORY_SLAVE_ADDRESS = 0x50;
+
+		public byte[] Memory = new byte[256];
+		public ulong NowNs;
+		public uint BitrateHz = 100000;
+
+		/// <summary>
+		/// Raised after every transfer.
+		/// </summary>
+		public event Action<SimTransfer> Transferred;
+
+		private byte m_pointer;
+		private byte m_pec;
+		private SimTransfer m_transfer;
+
+		/// <summary>
+		/// Runs one transfer (START, the segments with a REPEATED START between them, STOP when
+		/// stop is set). A NACK, or progress(current_data_bytes, max_data_bytes) returning false,
+		/// ends it with a STOP.
+		/// </summary>
+		public SimTransfer Transfer(List<SimSegment> segments, bool stop, Func<uint, uint, bool> progress)
+		{
+			lock (this)
+			{
+				m_transfer = new SimTransfer();
+				m_transfer.StartNs = NowNs;
+				m_transfer.BitrateHz = BitrateHz;
+				m_pec = 0;
+				uint max_bytes = 0;
+				uint current_bytes = 0;
+				foreach (SimSegment segment in segments)
+					max_bytes += (uint) (segment.Read ? segment.RxCount : segment.TxData.Length);
+				bool ended = false;
+				for (int i = 0; i < segments.Count && !ended; i++)
+				{
+					SimSegment segment = segments[i];
+					Condition(i == 0 ? SimBusEventKind.START : SimBusEventKind.REPEATED_START);
+					// A 10 bit address starts with 11110xx; no 10 bit slave is on the bus.
+					byte address_byte = segment.TenBit
+						? (byte) (0xF0 | ((segment.Address >> 7) & 0x06) | (segment.Read ? 1 : 0))
+						: (byte) ((segment.Address << 1) | (segment.Read ? 1 : 0));
+					segment.AddressAck = !segment.TenBit && segment.Address == MEMORY_SLAVE_ADDRESS;
+					segment.BytesTransferred = 0;
+					segment.RxData = new byte[0];
+					Byte(address_byte, segment.AddressAck, true);
+					if (!segment.AddressAck)
+					{
+						ended = true;
+						continue;
+					}
+					int count = segment.Read ? segment.RxCount : segment.TxData.Length;
+					List<byte> rx_data = new List<byte>();
+					for (int n = 0; n < count && !ended; n++)
+					{
+						bool last = n == count - 1;
+						bool ack;
+						byte value;
+						if (segment.Read)
+						{
+							value = segment.RxPec && last ? m_pec : Memory[m_pointer++];
+							rx_data.Add(value);
+							ack = !last;
+						}
+						else
+						{
+							value = segment.TxData[n];
+							ack = true;
+							if (segment.TxPec && last)
+								ack = value == m_pec;
+							else if (n == 0)
+								m_pointer = value;
+							else
+								Memory[m_pointer++] = value;
+						}
+						Byte(value, ack, false);
+						segment.BytesTransferred++;
+						current_bytes++;
+						if (!ack && !segment.Read)
+							ended = true;
+						if (progress != null && !progress(current_bytes, max_bytes))
+							ended = m_transfer.Aborted = true;
+					}
+					segment.RxData = rx_data.ToArray();
+				}
+				if (stop || ended)
+					Condition(SimBusEventKind.STOP);
+				m_transfer.StopNs = NowNs;
+				SimTransfer transfer = m_transfer;
+				Action<SimTransfer> handler = Transferred;
+				if (handler != null)
+					handler(transfer);
+				return transfer;
+			}
+		}
+
+		private ulong BitNs
+		{
+			get { return 1000000000UL / BitrateHz; }
+		}
+
+		private void Condition(SimBusEventKind kind)
+		{
+			SimBusEvent bus_event = new SimBusEvent();
+			bus_event.Kind = kind;
+			bus_event.TimeNs = NowNs;
+			m_transfer.Events.Add(bus_event);
+			NowNs += BitNs;
+		}
+
+		private void Byte(byte value, bool ack, bool is_address)
+		{
+			SimBusEvent bus_event = new SimBusEvent();
+			bus_event.Kind = SimBusEventKind.BYTE;
+			bus_event.TimeNs = NowNs;
+			bus_event.Value = value;
+			bus_event.Ack = ack;
+			bus_event.IsAddress = is_address;
+			m_transfer.Events.Add(bus_event);
+			NowNs += 9 * BitNs;
+			// SMBus PEC: CRC-8, polynomial x^8 + x^2 + x + 1, over every byte of the transfer.
+			m_pec ^= value;
+			for (int bit = 0; bit < 8; bit++)
+				m_pec = (byte) ((m_pec & 0x80) != 0 ? (m_pec << 1) ^ 0x07 : m_pec << 1);
+		}
+	}
+}
