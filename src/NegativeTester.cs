@@ -103,6 +103,23 @@ namespace brabevex.I2cApi.DotNet {
 		
 		#endregion
 		
+		#region Constructors
+		
+		/// <summary>
+		/// Wraps the board's negative tester and registers its completion callback, which reaches
+		/// this object through a GCHandle in the converter.
+		/// </summary>
+		internal unsafe NegativeTester( CNegativeTester* neg_tester ) {
+			
+			m_neg_tester = neg_tester;
+			m_convert_completion = (ConvertCompletion*) Module1.@new( (ulong) sizeof( ConvertCompletion ) );
+			*(long*) m_convert_completion = (long) GCHandle.ToIntPtr( GCHandle.Alloc( this ) );
+			Module1.akl( m_neg_tester, (long) m_convert_completion, ConvertCompletion.COMPLETION );
+			
+		}
+		
+		#endregion
+		
 		#region Methods
 
 		/// <summary>
@@ -378,6 +395,32 @@ namespace brabevex.I2cApi.DotNet {
 				m_levels = new List<NegativeTester.LevelsMaster>();
 				
 			}
+
+			/// <summary>
+			/// Copies a native master program.
+			/// </summary>
+			internal unsafe MessagesMaster( CNegativeTester.SMessagesMaster* messages ): this() {
+				
+				for ( int i = 0; i < messages->m_count; i++ ) {
+					
+					CNegativeTester.SLevelsMaster* native = &messages->m_levels[i];
+					LevelsMaster level = new LevelsMaster();
+					level.Scl = native->m_scl;
+					level.Sda = native->m_sda;
+					level.Testpin1 = native->m_testpin1;
+					level.Testpin2 = native->m_testpin2;
+					level.Time = native->m_time;
+					level.StopTrigger = (EStopTrigger) native->m_stop_trigger;
+					level.IgnoreStretching = native->m_ignore_stretching;
+					level.DriveSda = native->m_drive_sda;
+					level.EnableHighSpeedCurrentSource = native->m_high_speed_current_source;
+					m_levels.Add( level );
+					
+				}
+				m_loop_cnt = messages->m_loop_cnt;
+				m_nack_behaviour = (ENackBehaviour) messages->m_nack_behaviour;
+				
+			}
 			
 			#endregion
 			
@@ -529,6 +572,37 @@ namespace brabevex.I2cApi.DotNet {
 			public MessagesSlave() {
 				
 				m_msgs = new List<NegativeTester.MessageSlave>();
+				
+			}
+
+			/// <summary>
+			/// Copies a native slave program.
+			/// </summary>
+			internal unsafe MessagesSlave( CNegativeTester.SMessagesSlave* messages ): this() {
+				
+				for ( int i = 0; i < messages->m_count; i++ ) {
+					
+					MessageSlave msg = new MessageSlave();
+					for ( int j = 0; j < messages->m_msgs[i].m_count; j++ ) {
+						
+						CNegativeTester.SLevelsSlave* native = &messages->m_msgs[i].m_levels[j];
+						LevelsSlave level = new LevelsSlave();
+						level.Scl = native->m_scl;
+						level.Sda = native->m_sda;
+						level.Testpin1 = native->m_testpin1;
+						level.Testpin2 = native->m_testpin2;
+						level.Time = native->m_time;
+						level.DriveSda = native->m_drive_sda;
+						msg.Add( level );
+						
+					}
+					m_msgs.Add( msg );
+					
+				}
+				m_restart_after_nack_or_stop = messages->m_restart_after_nack_or_stop;
+				m_loop = messages->m_loop;
+				m_slave_addr = messages->m_slave_addr;
+				m_slave_addr_dc = messages->m_slave_addr_dc;
 				
 			}
 			

@@ -1,3 +1,5 @@
+using brabevex.I2cApi.Cpp;
+
 namespace brabevex.I2cApi.DotNet
 {
     /// <summary>
@@ -386,6 +388,77 @@ namespace brabevex.I2cApi.DotNet
             new NegativeTesterSmbMaster(this).TransferData(msg);
         }
 
+        /// <summary>
+        /// START, then the 7 bit address with the write bit and each data byte, every byte followed
+        /// by the slave's ACK bit; no STOP, so a repeated START (repeated_start) can follow.
+        /// </summary>
+        internal void SendTransmitterWithoutStop(bool repeated_start, I2cAddress address, System.Collections.Generic.List<byte> data)
+        {
+            SendAddress(repeated_start, address, false);
+            foreach (byte b in data)
+            {
+                SendByte(b);
+                ReceiveAckBit(false);
+            }
+        }
+
+        internal void SendTransmitter(I2cAddress address, System.Collections.Generic.List<byte> data)
+        {
+            SendTransmitterWithoutStop(false, address, data);
+            SendStop();
+        }
+
+        /// <summary>
+        /// The write part, then a repeated START and cnt bytes read, then STOP.
+        /// </summary>
+        internal void SendTransmitterReceiver(I2cAddress address, System.Collections.Generic.List<byte> data, int cnt)
+        {
+            SendTransmitterWithoutStop(false, address, data);
+            SendReceiverWithoutStop(true, address, cnt);
+            SendStop();
+        }
+
+        internal void SendReceiver(I2cAddress address, int cnt)
+        {
+            SendReceiverWithoutStop(false, address, cnt);
+            SendStop();
+        }
+
+        /// <summary>
+        /// The address with the read bit, then cnt bytes, each but the last ACKed by the master and
+        /// the last one NACKed.
+        /// </summary>
+        private void SendReceiverWithoutStop(bool repeated_start, I2cAddress address, int cnt)
+        {
+            SendAddress(repeated_start, address, true);
+            for (int i = 0; i < cnt; i++)
+            {
+                ReceiveByte();
+                if (i < cnt - 1)
+                {
+                    SendAckBit();
+                }
+                else
+                {
+                    SendNackBit();
+                }
+            }
+        }
+
+        private void SendAddress(bool repeated_start, I2cAddress address, bool read)
+        {
+            if (repeated_start)
+            {
+                SendRepeatedStart();
+            }
+            else
+            {
+                SendStart();
+            }
+            SendByte((byte)((address.Address << 1) | (read ? 1 : 0)));
+            ReceiveAckBit(false);
+        }
+
         public unsafe void Delay(uint time)
         {
             CheckDisposed();
@@ -482,6 +555,20 @@ namespace brabevex.I2cApi.DotNet
         private void CleanUp()
         {
             ReleaseNative();
+        }
+
+        /// <summary>
+        /// Both the Dispose path and the finalizer path end here; a second call does nothing.
+        /// </summary>
+        private unsafe void ReleaseNative()
+        {
+            Cpp.CNegativeTesterSlave* tester = m_neg_tester_slave;
+            if (tester != null)
+            {
+                Module1.NegativeTesterSlaveDestruct(tester);
+                Module1.delete(tester);
+            }
+            m_neg_tester_slave = null;
         }
 
         public unsafe void Clear()
