@@ -7,7 +7,7 @@ namespace brabevex.I2cApi.DotNet
 	/// <summary>
 	/// Cuts a value out of the data of its source registers as the IRD model defines it. Each source
 	/// gives the bits from StartBit of StartByte to StopBit of StopByte of its register's data (byte 0
-	/// holds the lowest bits, a StopByte past the data ends at its last byte); the sources are joined
+	/// holds the lowest bits, a StopByte past the data means its last byte); the sources are joined
 	/// from the lowest bits up. An integer is then BCD decoded or sign extended and shifted by the
 	/// value's Offset; strings and arrays are cut into elements of ElementWidth bits.
 	/// </summary>
@@ -98,7 +98,7 @@ namespace brabevex.I2cApi.DotNet
 			foreach (IrdDevice.Value.Source source in value.Sources)
 			{
 				byte[] data = reg_data[ird_device.Registers[source.Reg]];
-				long stop = (source.StopByte < data.Length) ? source.StopByte * 8L + source.StopBit : data.Length * 8L - 1;
+				long stop = Math.Min(source.StopByte, data.Length - 1L) * 8 + source.StopBit;
 				for (long bit = source.StartByte * 8L + source.StartBit; bit <= stop; bit++)
 				{
 					bits.Add(((data[bit / 8] >> (int)(bit % 8)) & 1) != 0);

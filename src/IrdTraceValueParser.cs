@@ -149,7 +149,7 @@ namespace brabevex.I2cApi.DotNet
 				IrdTraceValueData.Register reg_info = new IrdTraceValueData.Register();
 				reg_info.SubAddress = String.Format("0x{0:X2}", source_record.Reg);
 				reg_info.Name = register.Name;
-				uint stop = (source.StopByte < data.Length) ? source.StopByte * 8 + source.StopBit : (uint)data.Length * 8 - 1;
+				long stop = Math.Min(source.StopByte, data.Length - 1L) * 8 + source.StopBit;
 				reg_info.Bits = String.Format("{0}:{1}", stop, source.StartByte * 8 + source.StartBit);
 				result.Registers.Add(reg_info);
 			}
