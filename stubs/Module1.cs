@@ -51,6 +51,7 @@ namespace brabevex.I2cApi.Cpp
 	public struct SBoardInfo
 	{
 		public ETraciiType Type;
+		public uint TimestampTimebase;
 		public bool Tracer, Master, Adc, NegativeTester, BusTypeSmb;
 		public bool LicenseLabview, LicenseFlasher, LicenseIrd;
 		public ushort ServiceContractTracer, ServiceContractMaster, ServiceContractMasterHs,
@@ -162,6 +163,7 @@ namespace brabevex.I2cApi.Cpp
 		{
 			*info = new SBoardInfo();
 			info->Type = ETraciiType.DUMMY;
+			info->TimestampTimebase = SimTracer.TIMESTAMP_TIMEBASE;
 			info->Tracer = info->Master = info->Adc = info->NegativeTester = info->BusTypeSmb = true;
 		}
 

@@ -42,6 +42,11 @@ namespace brabevex.I2cApi.Cpp
 		public int RxCount;
 		public bool TxPec;
 		public bool RxPec;
+		/// <summary>
+		/// SMBus block read: the first byte read is the count N, then N bytes (and the PEC with
+		/// RxPec) follow; RxCount is not used.
+		/// </summary>
+		public bool RxBlock;
 		public bool AddressAck;
 		public int BytesTransferred;
 		public byte[] RxData;
@@ -97,7 +102,10 @@ namespace brabevex.I2cApi.Cpp
 				uint max_bytes = 0;
 				uint current_bytes = 0;
 				foreach (SimSegment segment in segments)
-					max_bytes += (uint) (segment.Read ? segment.RxCount : segment.TxData.Length);
+				{
+					if (!segment.RxBlock)
+						max_bytes += (uint) (segment.Read ? segment.RxCount : segment.TxData.Length);
+				}
 				bool ended = false;
 				for (int i = 0; i < segments.Count && !ended; i++)
 				{
@@ -117,6 +125,12 @@ namespace brabevex.I2cApi.Cpp
 						continue;
 					}
 					int count = segment.Read ? segment.RxCount : segment.TxData.Length;
+					if (segment.Read && segment.RxBlock)
+					{
+						// The slave sends the byte at its pointer as the block count.
+						count = 1 + Memory[m_pointer] + (segment.RxPec ? 1 : 0);
+						max_bytes += (uint) count;
+					}
 					List<byte> rx_data = new List<byte>();
 					for (int n = 0; n < count && !ended; n++)
 					{
