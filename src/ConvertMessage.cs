@@ -9,6 +9,35 @@ namespace brabevex.I2cApi.DotNet
 	/// </summary>
 	internal sealed class ConvertMessage
 	{
+		/// <summary>
+		/// Copies a raw tracer record into a managed one.
+		/// </summary>
+		internal static unsafe TracerMessage ToManaged(STracerMessage* unmanaged)
+		{
+			TracerMessage msg = new TracerMessage();
+			msg.Type = TypeToManaged(unmanaged->type);
+			msg.Timestamp = unmanaged->timestamp;
+			msg.Data = unmanaged->data;
+			msg.Confirmation = DataConfirmationToManaged(unmanaged->confirmation);
+			return msg;
+		}
+
+		private static TracerMessageType TypeToManaged(ETracerMessageType unmanaged)
+		{
+			switch(unmanaged)
+			{
+				case ETracerMessageType.START:
+					return TracerMessageType.START;
+				case ETracerMessageType.REPEATED_START:
+					return TracerMessageType.REPEATED_START;
+				case ETracerMessageType.DATA:
+					return TracerMessageType.DATA;
+				case ETracerMessageType.STOP:
+					return TracerMessageType.STOP;
+			}
+			throw new NotImplementedException();
+		}
+
 		private static TracerMessageDataConfirmation DataConfirmationToManaged(ETracerMessageDataConfirmation unmanaged)
 		{
 			switch(unmanaged)

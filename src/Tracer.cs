@@ -65,6 +65,28 @@ namespace brabevex.I2cApi.DotNet
 		}
 
 		/// <summary>
+		/// Reads up to max messages out of the receive buffer into TracerMsgList; without a
+		/// TracerMsgList they are dropped.
+		/// </summary>
+		/// <returns>number of messages read from the tracer</returns>
+		unsafe public int ReceiveMessages(int max)
+		{
+			CheckDisposed();
+			TracerMessageList msgs = m_msgs;
+			STracerMessage msg;
+			int count = 0;
+			while (count < max && Module1.TracerReceiveMessage(m_tracer, &msg))
+			{
+				if (msgs != null)
+					msgs.Add(ConvertMessage.ToManaged(&msg));
+				count++;
+			}
+			if (msgs != null)
+				msgs.FlushWriteCache();
+			return count;
+		}
+
+		/// <summary>
 		/// access the input_testpins member
 		/// </summary>
 		public InputTestpins InputTestpins

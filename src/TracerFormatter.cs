@@ -38,7 +38,7 @@ namespace brabevex.I2cApi.DotNet {
         /// rows.
         /// </summary>
         private String GetFlags(ParsedTraceDataError msg) {
-            switch(msg.error_type) {
+            switch(msg.Error) {
             case ParsedTraceDataError.ErrorType.I2C_PROTOCOL_ERROR: return "I2C PROTOCOL ";
             case ParsedTraceDataError.ErrorType.SMB_POWER_ON: return "SMB POWER ON ";
             case ParsedTraceDataError.ErrorType.SMB_POWER_OFF: return "SMB POWER OFF";
@@ -52,34 +52,33 @@ namespace brabevex.I2cApi.DotNet {
         /// </summary>
         private String GetFlags(ParsedTraceData msg) {
             String ret = null;
-            switch(msg.i2c_address_status) {
+            switch(msg.AddressStatus) {
             case ParsedTraceData.I2cAddressStatus.I2C_ADDRESS_NOT_AVAILABLE: ret = "     "; break;
             case ParsedTraceData.I2cAddressStatus.I2C_ADDRESS_NO_CONFIRMATION: ret = "     "; break;
             case ParsedTraceData.I2cAddressStatus.I2C_ADDRESS_NACK: ret = "ADDR "; break;
-            case ParsedTraceData.I2cAddressStatus.I2C_ADDRESS_NACK_10BIT: ret = "ADDR "; break;
             case ParsedTraceData.I2cAddressStatus.I2C_ADDRESS_OK:
                 // The address was acknowledged, but any NACK position in the data turns the status
                 // into NACK.
-                if(msg.nack_pos.Count == 0) ret = "OK   ";
+                if(msg.NackPos.Length == 0) ret = "OK   ";
                 else ret = "NACK ";
                 break;
             }
 
-            switch(msg.data_direction) {
+            switch(msg.Direction) {
             case ParsedTraceData.DataDirection.DIRECTION_TX: ret += "TX "; break;
             case ParsedTraceData.DataDirection.DIRECTION_RX: ret += "RX "; break;
             default: ret += "   "; break;
             }
 
-            bool s = msg.start_cond;
-            bool p = msg.stop_cond;
+            bool s = msg.StartCond;
+            bool p = msg.StopCond;
             if(s && p) ret += "SP ";
             else if(s) ret += "S  ";
             else if(p) ret += " P ";
             else ret += "   ";
 
-            switch(msg.speed) {
-            case ParsedTraceData.BusSpeed.LOW_SPEED: ret += "LS"; break;
+            switch(msg.Speed) {
+            case ParsedTraceData.BusSpeed.FULL_SPEED: ret += "LS"; break;
             case ParsedTraceData.BusSpeed.HIGH_SPEED: ret += "HS"; break;
             default: ret += "  "; break;
             }
@@ -122,7 +121,7 @@ namespace brabevex.I2cApi.DotNet {
         public String GetLength(int index) {
             ParsedTraceData msg_data = m_msgs[index] as ParsedTraceData;
             if(msg_data == null) return "";
-            return msg_data.data.Count.ToString();
+            return msg_data.Data.Length.ToString();
         }
 
         /// <summary>
@@ -134,7 +133,7 @@ namespace brabevex.I2cApi.DotNet {
         /// <returns></returns>
         public String GetAbsTime(int index, UInt64 abs_time_offset) {
             ParsedTraceDataBase msg = m_msgs[index];
-            return TimestampDiff2String(abs_time_offset, msg.start_timestamp);
+            return TimestampDiff2String(abs_time_offset, msg.StartTimestamp);
         }
 
         /// <summary>
@@ -149,11 +148,11 @@ namespace brabevex.I2cApi.DotNet {
             
             ParsedTraceDataBase last_msg = m_msgs[index - 1];
 
-            ulong this_msg_start_ts = m_msgs[index].start_timestamp;
+            ulong this_msg_start_ts = m_msgs[index].StartTimestamp;
             // UInt64.MaxValue marks a timestamp that is not available; in that case nothing is
             // shown.
             if(this_msg_start_ts != UInt64.MaxValue) {
-                ulong last_msg_stop_ts = last_msg.stop_timestamp;
+                ulong last_msg_stop_ts = last_msg.StopTimestamp;
                 if(last_msg_stop_ts != UInt64.MaxValue) return TimestampDiff2String(last_msg_stop_ts, this_msg_start_ts);
             }
             return "";
@@ -166,7 +165,7 @@ namespace brabevex.I2cApi.DotNet {
         /// <returns></returns>
         public String GetMsgTime(int index) {
             ParsedTraceDataBase msg = m_msgs[index];
-            return TimestampDiff2String(msg.start_timestamp, msg.stop_timestamp);
+            return TimestampDiff2String(msg.StartTimestamp, msg.StopTimestamp);
         }
 
         /// <summary>
@@ -176,7 +175,7 @@ namespace brabevex.I2cApi.DotNet {
         private String TimestampDiff2String(UInt64 ts_1, UInt64 ts_2) {
             if(ts_1 == UInt64.MaxValue) return "";
             if(ts_2 == UInt64.MaxValue) return "";
-            return new ParsedTimestamp(ts_2 - ts_1, m_hwinfo.timestamp_timebase).ToString();
+            return new ParsedTimestamp(ts_2 - ts_1, m_hwinfo.TimestampTimebase).ToString();
         }
     }
 }
