@@ -220,11 +220,11 @@ namespace brabevex.I2cApi.DotNet
             /* Is this a hex string? */
             if (str.StartsWith("0x") == true)
             {
-                return Convert.ToUInt32(str.Substring(2, str.Length - 2), 16);
+                return System.Convert.ToUInt32(str.Substring(2, str.Length - 2), 16);
             }
             else
             {
-                return Convert.ToUInt32(str, 10);
+                return System.Convert.ToUInt32(str, 10);
             }
         }
 
@@ -243,11 +243,11 @@ namespace brabevex.I2cApi.DotNet
             /* Is this a hex string? */
             if (str.StartsWith("0x") == true)
             {
-                return Convert.ToInt32(str.Substring(2, str.Length - 2), 16);
+                return System.Convert.ToInt32(str.Substring(2, str.Length - 2), 16);
             }
             else
             {
-                return Convert.ToInt32(str, 10);
+                return System.Convert.ToInt32(str, 10);
             }
         }
 
@@ -985,7 +985,7 @@ namespace brabevex.I2cApi.DotNet
             if (attribute != null && string.Equals(attribute, "") != true)
             {
                 attribute = attribute.Replace(",", ".");
-                current_int.Divider = Convert.ToDouble(attribute, m_culture);
+                current_int.Divider = System.Convert.ToDouble(attribute, m_culture);
             }
             else
             {
@@ -1566,6 +1566,205 @@ namespace brabevex.I2cApi.DotNet
                     }
                 }
             }
+        }
+
+
+        /// <summary>
+        /// Read the IRD file into a new device: open it through CreateXmlReader, hand each node to its
+        /// Parse method, stop after the header if m_header_only is set, and close the streams.
+        /// </summary>
+        /// <param name="filename">The path to the IRD file to load.</param>
+        /// <returns>The content of the IRD file.</returns>
+        IrdDevice ReadBackend(string filename)
+        {
+            IrdDevice ird_device = new IrdDevice();
+            IrdDevice.TypeInt current_int = null;
+            IrdDevice.TypeAscii current_ascii = null;
+            IrdDevice.Value current_value = null;
+
+            m_dtd_specified = false;
+            m_xml_reader = CreateXmlReader(filename);
+            try
+            {
+                while (m_xml_reader.Read() == true)
+                {
+                    if (m_xml_reader.NodeType == XmlNodeType.DocumentType)
+                    {
+                        ParseDocumentType();
+                        continue;
+                    }
+                    if (m_xml_reader.NodeType == XmlNodeType.Comment)
+                    {
+                        ParseComment(ird_device);
+                        continue;
+                    }
+                    if (m_xml_reader.NodeType != XmlNodeType.Element)
+                    {
+                        continue;
+                    }
+
+                    switch (m_xml_reader.LocalName)
+                    {
+                        case "device":
+                            ParseDevice();
+                            break;
+                        case "i2c_addresses":
+                            break;
+                        case "i2c_address":
+                            ird_device.I2cAddresses.Add(ParseI2cAddress());
+                            break;
+                        case "i2c_address_range":
+                            ird_device.I2cAddresses.Add(ParseI2cAddressRange());
+                            break;
+                        case "manufacturer":
+                            ird_device.Manufacturer = m_xml_reader.ReadString();
+                            break;
+                        case "name":
+                            ird_device.Name = m_xml_reader.ReadString();
+                            break;
+                        case "description":
+                            ird_device.Description = m_xml_reader.ReadString();
+                            break;
+                        case "device_type":
+                            ird_device.DeviceType = m_xml_reader.ReadString();
+                            break;
+                        case "sub_addr":
+                            ParseSubAddr(ird_device);
+                            break;
+                        case "auto_inc":
+                            ParseSubAddrAutoInc(ird_device);
+                            break;
+                        case "bus_type":
+                            ParseBusType(ird_device);
+                            break;
+                        case "busy_signal":
+                            ParseBusySignal(ird_device);
+                            break;
+                        case "udid":
+                            ParseUdid(ird_device);
+                            break;
+                        case "type_int_value":
+                            ParseTypeIntValue(current_int);
+                            break;
+                        case "type_ascii_range":
+                            ParseTypeAsciiRange(current_ascii);
+                            break;
+                        case "source":
+                            ParseValueSource(current_value);
+                            break;
+                        case "type":
+                            ParseValueType(current_value);
+                            break;
+                        default:
+                            /* The header ends where the registers, types and values begin. */
+                            if (m_header_only == true)
+                            {
+                                return ird_device;
+                            }
+                            current_int = null;
+                            current_ascii = null;
+                            current_value = null;
+                            ParseDefinition(ird_device, ref current_int, ref current_ascii, ref current_value);
+                            break;
+                    }
+                }
+                return ird_device;
+            }
+            catch (XmlException e)
+            {
+                throw this.CreateStandardExceptionWithLine(e.Message, e.LineNumber);
+            }
+            catch (XmlSchemaException e)
+            {
+                throw this.CreateStandardExceptionWithLine(e.Message, e.LineNumber);
+            }
+            finally
+            {
+                m_xml_reader.Close();
+                if (m_raw_fs != null)
+                {
+                    m_raw_fs.Close();
+                    m_raw_fs = null;
+                }
+            }
+        }
+
+
+        /// <summary>
+        /// Parse a 'register', 'type_int', 'type_ascii', 'type_string', 'type_array' or 'value' element.
+        /// </summary>
+        void ParseDefinition(IrdDevice ird_device, ref IrdDevice.TypeInt current_int, ref IrdDevice.TypeAscii current_ascii, ref IrdDevice.Value current_value)
+        {
+            IrdDevice.Register reg;
+            IrdDevice.Type type = null;
+
+            switch (m_xml_reader.LocalName)
+            {
+                case "register":
+                    reg = ParseRegister();
+                    if (ird_device.Registers.ContainsKey(reg.Id) == true)
+                    {
+                        throw CreateStandardExceptionWithLine(string.Format("The ID \"{0}\" is used more than once.", reg.Id));
+                    }
+                    ird_device.Registers.Add(reg.Id, reg);
+                    return;
+                case "type_int":
+                    current_int = ParseTypeInt();
+                    type = current_int;
+                    break;
+                case "type_ascii":
+                    current_ascii = ParseTypeAscii();
+                    type = current_ascii;
+                    break;
+                case "type_string":
+                    type = ParseTypeString();
+                    break;
+                case "type_array":
+                    type = ParseTypeArray();
+                    break;
+                case "value":
+                    current_value = ParseValue();
+                    ird_device.Values.Add(current_value);
+                    return;
+                default:
+                    return;
+            }
+            if (ird_device.Types.ContainsKey(type.Id) == true)
+            {
+                throw CreateStandardExceptionWithLine(string.Format("The ID \"{0}\" is used more than once.", type.Id));
+            }
+            ird_device.Types.Add(type.Id, type);
+        }
+
+
+        /// <summary>
+        /// Tell whether an XML document uses a DTD (it has a DOCTYPE) or an XML schema.
+        /// The stream is left open.
+        /// </summary>
+        /// <param name="stream">The XML document, at its start.</param>
+        /// <returns>True if the document has a DOCTYPE.</returns>
+        bool UsesDtd(Stream stream)
+        {
+            XmlReaderSettings settings = new XmlReaderSettings();
+            settings.DtdProcessing = DtdProcessing.Parse;
+            settings.XmlResolver = null;
+            settings.CloseInput = false;
+
+            using (XmlReader reader = XmlReader.Create(stream, settings))
+            {
+                while (reader.Read() == true)
+                {
+                    if (reader.NodeType == XmlNodeType.DocumentType)
+                    {
+                        return true;
+                    }
+                    if (reader.NodeType == XmlNodeType.Element)
+                    {
+                        return false;
+                    }
+                }
+            }
+            return false;
         }
 
 

@@ -171,7 +171,7 @@ public sealed class IrdWriter
                 m_xml_writer.WriteAttributeString("width", "word");
                 switch (device.SubAddrByteOrdering)
                 {
-                    case IrdDevice.ByteOrdering.BIG:
+                    case IrdDevice.ByteOrdering.BIG_ENDIAN:
                         m_xml_writer.WriteAttributeString("byte_ordering", "big");
                         break;
                     default:
@@ -213,7 +213,7 @@ public sealed class IrdWriter
     private void WriteBusySignalling(IrdDevice device)
     {
         // Any busy type other than NONE is written as method "nack".
-        if (device.BusySignalisation != IrdDevice.BusyType.NONE)
+        if (device.BusySignalisation != IrdDevice.BusySignal.NONE)
         {
             m_xml_writer.WriteStartElement("busy_signal");
             m_xml_writer.WriteAttributeString("method", "nack");
