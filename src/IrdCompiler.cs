@@ -34,6 +34,33 @@ namespace brabevex.I2cApi.DotNet
       m_math_expr.VariableNames = new string[] {"x"};
     }
 
+    /// <summary>
+    /// Writes the C# wrapper class of the device described by an IRD file.
+    /// </summary>
+    /// <param name="ird_path">The IRD file.</param>
+    /// <param name="cs_path">The C# file to write.</param>
+    /// <exception cref="ExceptionIrdMap">If the IRD file cannot be read.</exception>
+    public void Compile (string ird_path, string cs_path)
+    {
+      m_ird_path = ird_path;
+      m_ird_map.SetIrdFile (m_i2c_addr, ird_path);
+      // Read (and verify) the file before the output file is created.
+      m_ird_map.GetIrdDevice (m_i2c_addr);
+
+      m_init = new StringBuilder ();
+      m_used_prop_names.Clear ();
+      m_stream = new StreamWriter (cs_path);
+      try
+      {
+        CompileBackend ();
+      }
+      finally
+      {
+        m_stream.Close ();
+        m_stream = null;
+      }
+    }
+
     private bool IsNumber (string str)
     {
       double tmp;
@@ -565,7 +592,7 @@ namespace brabevex.I2cApi.DotNet
         m_stream.WriteLine ("    private int __GetValueInt (int idx, string id)");
         m_stream.WriteLine ("    {");
         m_stream.WriteLine ("      m_ird_master.TransferData (m_msgs_rx[idx]);");
-        m_stream.WriteLine ("      return m_msgs_rx[idx].get_DataAsInt(id);");
+        m_stream.WriteLine ("      return m_msgs_rx[idx][id];");
         m_stream.WriteLine ("    }");
         m_stream.WriteLine ();
       }
@@ -574,7 +601,7 @@ namespace brabevex.I2cApi.DotNet
       {
         m_stream.WriteLine ("    private void __SetValueInt (int idx, string id, int value)");
         m_stream.WriteLine ("    {");
-        m_stream.WriteLine ("      m_msgs_tx[idx].set_DataAsInt(id, value);");
+        m_stream.WriteLine ("      m_msgs_tx[idx][id] = value;");
         m_stream.WriteLine ("      __TransferDataTx (idx);");
         m_stream.WriteLine ("    }");
         m_stream.WriteLine ();

@@ -29,6 +29,11 @@ namespace brabevex.I2cApi.DotNet
             /// Calculate the result with the given values of the variables.
             /// </summary>
             double Calculate(Dictionary<string, double> variables);
+
+            /// <summary>
+            /// The formula as a C# expression of type double.
+            /// </summary>
+            string ToCSharpCode();
         }
 
         /// <summary>
@@ -46,6 +51,12 @@ namespace brabevex.I2cApi.DotNet
             public double Calculate(Dictionary<string, double> variables)
             {
                 return m_value;
+            }
+
+            public string ToCSharpCode()
+            {
+                string code = m_value.ToString("R", CultureInfo.InvariantCulture);
+                return code.IndexOfAny(new char[] { '.', 'E' }) < 0 ? code + ".0" : code;
             }
         }
 
@@ -65,6 +76,11 @@ namespace brabevex.I2cApi.DotNet
             {
                 return variables[m_name];
             }
+
+            public string ToCSharpCode()
+            {
+                return m_name;
+            }
         }
 
         /// <summary>
@@ -82,6 +98,11 @@ namespace brabevex.I2cApi.DotNet
             public double Calculate(Dictionary<string, double> variables)
             {
                 return -m_operand.Calculate(variables);
+            }
+
+            public string ToCSharpCode()
+            {
+                return "(-" + m_operand.ToCSharpCode() + ")";
             }
         }
 
@@ -119,6 +140,15 @@ namespace brabevex.I2cApi.DotNet
                     default:
                         return Math.Pow(left, right);
                 }
+            }
+
+            public string ToCSharpCode()
+            {
+                if (m_op == '^')
+                {
+                    return string.Format("System.Math.Pow({0}, {1})", m_left.ToCSharpCode(), m_right.ToCSharpCode());
+                }
+                return string.Format("({0} {1} {2})", m_left.ToCSharpCode(), m_op, m_right.ToCSharpCode());
             }
         }
 
@@ -169,6 +199,105 @@ namespace brabevex.I2cApi.DotNet
                 throw CreateSyntaxException("unexpected character");
             }
             return node;
+        }
+
+        /// <summary>
+        /// Solve the equation "result = node" for the variable var_name, which must occur once in node.
+        /// </summary>
+        /// <param name="node">The formula, e.g. "x * 2 + 1".</param>
+        /// <param name="var_name">The variable to solve for, e.g. "x".</param>
+        /// <param name="result_name">The name of the result in the returned formula, e.g. "value".</param>
+        /// <returns>The formula of var_name, e.g. "(value - 1) / 2", or null if it cannot be solved.</returns>
+        public INode Solve(INode node, string var_name, string result_name)
+        {
+            INode result = new VariableNode(result_name);
+
+            if (CountVariable(node, var_name) != 1)
+            {
+                return null;
+            }
+            while ((node is VariableNode) == false)
+            {
+                NegateNode negate = node as NegateNode;
+                BinaryNode binary = node as BinaryNode;
+
+                if (negate != null)
+                {
+                    result = new NegateNode(result);
+                    node = negate.m_operand;
+                }
+                else if (CountVariable(binary.m_left, var_name) == 1)
+                {
+                    /* f(x) op r = result */
+                    switch (binary.m_op)
+                    {
+                        case '+':
+                            result = new BinaryNode('-', result, binary.m_right);
+                            break;
+                        case '-':
+                            result = new BinaryNode('+', result, binary.m_right);
+                            break;
+                        case '*':
+                            result = new BinaryNode('/', result, binary.m_right);
+                            break;
+                        case '/':
+                            result = new BinaryNode('*', result, binary.m_right);
+                            break;
+                        default:
+                            result = new BinaryNode('^', result, new BinaryNode('/', new NumberNode(1.0), binary.m_right));
+                            break;
+                    }
+                    node = binary.m_left;
+                }
+                else
+                {
+                    /* l op f(x) = result */
+                    switch (binary.m_op)
+                    {
+                        case '+':
+                            result = new BinaryNode('-', result, binary.m_left);
+                            break;
+                        case '-':
+                            result = new BinaryNode('-', binary.m_left, result);
+                            break;
+                        case '*':
+                            result = new BinaryNode('/', result, binary.m_left);
+                            break;
+                        case '/':
+                            result = new BinaryNode('/', binary.m_left, result);
+                            break;
+                        default:
+                            /* The variable in an exponent cannot be solved with these operators. */
+                            return null;
+                    }
+                    node = binary.m_right;
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Count how often a variable occurs in a formula.
+        /// </summary>
+        static int CountVariable(INode node, string var_name)
+        {
+            VariableNode variable = node as VariableNode;
+            NegateNode negate = node as NegateNode;
+            BinaryNode binary = node as BinaryNode;
+
+            if (variable != null)
+            {
+                return variable.m_name == var_name ? 1 : 0;
+            }
+            if (negate != null)
+            {
+                return CountVariable(negate.m_operand, var_name);
+            }
+            if (binary != null)
+            {
+                return CountVariable(binary.m_left, var_name) + CountVariable(binary.m_right, var_name);
+            }
+            return 0;
         }
 
         ExceptionMathExpression CreateSyntaxException(string msg)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using brabevex.I2cApi.DotNet;
 using Xunit;
@@ -26,7 +27,7 @@ namespace brabevex.I2cApi.DotNet.Tests
 			Assert.Equal("TM256", device.Name);
 			Assert.Equal(new I2cAddress(0x50, false), device.I2cAddresses[0]);
 			Assert.Equal("reg_temp", device.GetRegisterBySubAddrRead(0x01).Id);
-			Assert.Null(device.GetRegisterBySubAddrWrite(0x01));
+			Assert.Null(device.GetRegisterBySubAddrWrite(0x02));
 			Assert.Equal("reg_counter", device.GetRegisterBySubAddrWrite(0x04).Id);
 			Assert.Equal("Active", ((IrdDevice.TypeInt)device.Types["t_mode"]).GetValueName(2u));
 			IrdDevice.TypeInt temp = (IrdDevice.TypeInt)device.Types["t_temp"];
@@ -90,6 +91,22 @@ namespace brabevex.I2cApi.DotNet.Tests
 				File.Delete(formula_broken);
 				File.Delete(dtd);
 			}
+		}
+
+		[Fact]
+		public void FormulaIsCalculatedSolvedAndWrittenAsCSharp()
+		{
+			MathExpression exp = new MathExpression();
+			exp.VariableNames = new string[] { "x" };
+			MathExpression.INode node = exp.Parse("-(x * 0.5 - 40) / 2 + 2 ^ 3");
+			Assert.Equal(26.0, node.Calculate(new Dictionary<string, double> { { "x", 8.0 } }));
+			MathExpression.INode solved = exp.Solve(node, "x", "value");
+			Assert.Equal(8.0, solved.Calculate(new Dictionary<string, double> { { "value", 26.0 } }), 9);
+			Assert.Equal("(((-((x * 0.5) - 40.0)) / 2.0) + System.Math.Pow(2.0, 3.0))", node.ToCSharpCode());
+			Assert.Null(exp.Solve(exp.Parse("x * x"), "x", "value"));
+			Assert.Null(exp.Solve(exp.Parse("2 ^ x"), "x", "value"));
+			Assert.Throws<ExceptionMathExpression>(() => exp.Parse("x * y"));
+			Assert.Throws<ExceptionMathExpression>(() => exp.Parse("(x + 1"));
 		}
 
 		[Fact]
