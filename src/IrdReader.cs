@@ -1678,6 +1678,15 @@ namespace brabevex.I2cApi.DotNet
             {
                 throw this.CreateStandardExceptionWithLine(e.Message, e.LineNumber);
             }
+            catch (FormatException e)
+            {
+                /* A number attribute which Str2UInt32 or Str2Int32 cannot convert. */
+                throw this.CreateStandardExceptionWithLine(e.Message);
+            }
+            catch (OverflowException e)
+            {
+                throw this.CreateStandardExceptionWithLine(e.Message);
+            }
             finally
             {
                 m_xml_reader.Close();

@@ -13,9 +13,12 @@ namespace brabevex.I2cApi.DotNet.Tests
 
 		static readonly byte[] Key = new byte[24] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15, 16, 17, 18, 19, 20, 21, 22, 23, 24 };
 
+		static readonly List<string> TempFiles = new List<string>();
+
 		static string WriteTemp(string text)
 		{
 			string path = Path.GetTempFileName();
+			TempFiles.Add(path);
 			File.WriteAllText(path, text);
 			return path;
 		}
@@ -70,6 +73,8 @@ namespace brabevex.I2cApi.DotNet.Tests
 				string msg = Assert.Throws<ExceptionIrdReader>(() => new IrdReader().Read(schema_broken)).Message;
 				Assert.Contains("line 35", msg);
 				Assert.Contains("colour", msg);
+				msg = Assert.Throws<ExceptionIrdReader>(() => new IrdReader().Read(WriteTemp(text.Replace("por=\"0x00\"", "por=\"0x0G\"")))).Message;
+				Assert.Contains("line 14", msg);
 				msg = Assert.Throws<ExceptionIrdReader>(() => new IrdReader().Read(verifier_broken)).Message;
 				Assert.Contains("IrdDevice::Registers does not contain an object with the ID \"reg_missing\"", msg);
 				msg = Assert.Throws<ExceptionIrdReader>(() => new IrdReader().Read(formula_broken)).Message;
@@ -86,10 +91,7 @@ namespace brabevex.I2cApi.DotNet.Tests
 			}
 			finally
 			{
-				File.Delete(schema_broken);
-				File.Delete(verifier_broken);
-				File.Delete(formula_broken);
-				File.Delete(dtd);
+				TempFiles.ForEach(File.Delete);
 			}
 		}
 
