@@ -1,6 +1,8 @@
 namespace brabevex.I2cApi.DotNet
 {
 	using System;
+	using System.Collections.Generic;
+	using System.Linq;
 	using brabevex.I2cApi.Cpp;
 	
 	/// <summary>
@@ -30,6 +32,83 @@ namespace brabevex.I2cApi.DotNet
 			MasterMessageList msgs = new MasterMessageList();
 			msgs.Add(msg);
 			TransferData(msgs, msg);
+		}
+
+		/// <summary>
+		/// Runs the messages as one transfer in list order: a repeated start before every message
+		/// but the first, and one stop at the end unless the last message asks for weak termination.
+		/// A MasterMessageTx gets BytesTransferred, a MasterMessageRx gets the bytes it received.
+		/// </summary>
+		/// <param name="msgs">messages of the transfer</param>
+		/// <param name="sync_root">the caller's object (list or message), locked while the transfer runs</param>
+		unsafe private void TransferData(MasterMessageList msgs, object sync_root)
+		{
+			CheckDisposed();
+			lock (sync_root)
+			{
+				List<SimSegment> segments = new List<SimSegment>(msgs.Count);
+				foreach (MasterMessage msg in msgs)
+				{
+					SimSegment segment = new SimSegment();
+					segment.Address = msg.Address.Address;
+					segment.TenBit = msg.Address.IsTenBitAddress;
+					MasterMessageRx msg_rx = msg as MasterMessageRx;
+					segment.Read = (msg_rx != null);
+					if (msg_rx != null)
+						segment.RxCount = (int) msg_rx.NumberOfBytes;
+					else
+						segment.TxData = msg.Data.ToArray();
+					segments.Add(segment);
+				}
+				bool stop = (msgs.Count == 0) || !msgs[msgs.Count - 1].WeakTermination;
+				try
+				{
+					Module1.MasterTransferData(m_master, segments, stop);
+				}
+				catch (NativeException e)
+				{
+					throw ExceptionMapping.ToManaged(e);
+				}
+				finally
+				{
+					// What was transferred before an error or a stop is handed back as well.
+					for (int i = 0; i < msgs.Count; i++)
+					{
+						MasterMessageTx msg_tx = msgs[i] as MasterMessageTx;
+						if (msg_tx != null)
+							msg_tx.BytesTransferred = (uint) segments[i].BytesTransferred;
+						else if (segments[i].RxData != null)
+						{
+							msgs[i].Data.Clear();
+							msgs[i].Data.AddRange(segments[i].RxData.Take(segments[i].BytesTransferred));
+						}
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Probes every address from first to last (reserved addresses skipped).
+		/// </summary>
+		/// <returns>(sorted array of) the addresses that answered</returns>
+		unsafe private I2cAddress[] ScanAddresses(I2cAddress first, I2cAddress last, int busy_timeout)
+		{
+			CheckDisposed();
+			List<I2cAddress> found = new List<I2cAddress>();
+			// The range lists its addresses in ascending order, so the result is sorted.
+			foreach (I2cAddress addr in new I2cAddressRange(first, last).I2cAddressesAsArray)
+			{
+				try
+				{
+					if (Module1.MasterProbeAddress(m_master, addr.Address, addr.IsTenBitAddress, busy_timeout))
+						found.Add(addr);
+				}
+				catch (NativeException e)
+				{
+					throw ExceptionMapping.ToManaged(e);
+				}
+			}
+			return found.ToArray();
 		}
 
 		/// <summary>
@@ -121,6 +200,19 @@ namespace brabevex.I2cApi.DotNet
 			return e.ContinueMaster;
 		}
 
+
+		/// <param name="master">C++ CMaster object (owned by its board) to wrap with this C# wrapper object</param>
+		unsafe internal Master(CMaster* master)
+		{
+			if (master == null)
+				throw new ArgumentNullException("master");
+			m_master = master;
+			// The converter's first 8 bytes hold a GCHandle to this wrapper; the native master
+			// reports the progress of a transfer through it to OnTransferDataStatus.
+			m_convert_transfer_data_status = (ConvertTransferDataStatus*) Module1.@new((ulong) sizeof(ConvertTransferDataStatus));
+			*((long*) m_convert_transfer_data_status) = ((IntPtr) System.Runtime.InteropServices.GCHandle.Alloc(this)).ToInt64();
+			Module1.MasterSetTransferDataStatusCallback(master, (long) m_convert_transfer_data_status, (long) (delegate*<ConvertTransferDataStatus*, uint, uint, bool>) &ConvertTransferDataStatus.TransferDataStatus);
+		}
 
 		unsafe private void NoThrowDispose()
 		{

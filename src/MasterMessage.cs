@@ -145,7 +145,7 @@ namespace brabevex.I2cApi.DotNet
 	{
 		CSmbMaster m_smb_master;
 
-		public SmbMaster(Board board)
+		public unsafe SmbMaster(Board board)
 		{
 			// @@CppMaster is initialized and ready for communications.
 			m_smb_master = new CSmbMaster(board.CppBoard); 
@@ -353,6 +353,136 @@ namespace brabevex.I2cApi.DotNet
 			{
 				throw new ObjectDisposedException(GetType().FullName);
 			}
+		}
+
+		/// <summary>
+		/// Runs one message on the native SMBus master, turning a native error into its managed
+		/// exception.
+		/// </summary>
+		private void Run(Action transfer)
+		{
+			CheckDisposed();
+			try
+			{
+				transfer();
+			}
+			catch (NativeException e)
+			{
+				throw ExceptionMapping.ToManaged(e);
+			}
+		}
+
+		public void TransferData(SmbMasterMessageQuickCommand msg)
+		{
+			Run(() => m_smb_master.QuickCommand(msg.Address.Address, msg.TxDirection));
+		}
+
+		public void TransferData(SmbMasterMessageSendByte msg)
+		{
+			Run(() => m_smb_master.SendByte(msg.Address.Address, msg.Data, msg.WithPec));
+		}
+
+		public void TransferData(SmbMasterMessageReceiveByte msg)
+		{
+			Run(() => msg.Data = m_smb_master.ReceiveByte(msg.Address.Address, msg.WithPec));
+		}
+
+		public void TransferData(SmbMasterMessageWriteByte msg)
+		{
+			Run(() => m_smb_master.WriteCommand(msg.Address.Address, new byte[] { msg.Command }, msg.Data, 1, msg.WithPec));
+		}
+
+		public void TransferData(SmbMasterMessageReadByte msg)
+		{
+			Run(() => msg.Data = (byte) m_smb_master.ReadCommand(msg.Address.Address, new byte[] { msg.Command }, 1, msg.WithPec));
+		}
+
+		public void TransferData(SmbMasterMessageWriteWord msg)
+		{
+			Run(() => m_smb_master.WriteCommand(msg.Address.Address, new byte[] { msg.Command }, msg.Data, 2, msg.WithPec));
+		}
+
+		public void TransferData(SmbMasterMessageReadWord msg)
+		{
+			Run(() => msg.Data = (ushort) m_smb_master.ReadCommand(msg.Address.Address, new byte[] { msg.Command }, 2, msg.WithPec));
+		}
+
+		public void TransferData(SmbMasterMessageWrite32 msg)
+		{
+			Run(() => m_smb_master.WriteCommand(msg.Address.Address, new byte[] { msg.Command }, msg.Data, 4, msg.WithPec));
+		}
+
+		public void TransferData(SmbMasterMessageRead32 msg)
+		{
+			Run(() => msg.Data = (uint) m_smb_master.ReadCommand(msg.Address.Address, new byte[] { msg.Command }, 4, msg.WithPec));
+		}
+
+		public void TransferData(SmbMasterMessageWrite64 msg)
+		{
+			Run(() => m_smb_master.WriteCommand(msg.Address.Address, new byte[] { msg.Command }, msg.Data, 8, msg.WithPec));
+		}
+
+		public void TransferData(SmbMasterMessageRead64 msg)
+		{
+			Run(() => msg.Data = m_smb_master.ReadCommand(msg.Address.Address, new byte[] { msg.Command }, 8, msg.WithPec));
+		}
+
+		public void TransferData(SmbMasterMessageCmdProcessCall msg)
+		{
+			Run(() => msg.DataRx = m_smb_master.ProcessCall(msg.Address.Address, msg.Command, msg.DataTx, msg.WithPec));
+		}
+
+		public void TransferData(SmbMasterMessageBlockWrite msg)
+		{
+			Run(() => m_smb_master.BlockWrite(msg.Address.Address, msg.Command, msg.Data.ToArray(), msg.WithPec));
+		}
+
+		public void TransferData(SmbMasterMessageBlockRead msg)
+		{
+			Run(() =>
+			{
+				byte[] data = m_smb_master.BlockRead(msg.Address.Address, msg.Command, msg.WithPec);
+				msg.Data.Clear();
+				msg.Data.AddRange(data);
+			});
+		}
+
+		public void TransferData(SmbMasterMessageBlockWriteRead msg)
+		{
+			Run(() =>
+			{
+				byte[] data = m_smb_master.BlockWriteRead(msg.Address.Address, msg.Command, msg.DataTx.ToArray(), msg.WithPec);
+				msg.DataRx.Clear();
+				msg.DataRx.AddRange(data);
+			});
+		}
+
+		public void TransferData(SmbMasterMessageHostNotify msg)
+		{
+			Run(() => m_smb_master.HostNotify(msg.Address.Address, msg.Data));
+		}
+
+		/// <summary>
+		/// PMBus messages send the command extension byte before the command.
+		/// </summary>
+		public void TransferData(PmbusMasterMessageWriteByte msg)
+		{
+			Run(() => m_smb_master.WriteCommand(msg.Address.Address, new byte[] { msg.CommandExtension, msg.Command }, msg.Data, 1, msg.WithPec));
+		}
+
+		public void TransferData(PmbusMasterMessageReadByte msg)
+		{
+			Run(() => msg.Data = (byte) m_smb_master.ReadCommand(msg.Address.Address, new byte[] { msg.CommandExtension, msg.Command }, 1, msg.WithPec));
+		}
+
+		public void TransferData(PmbusMasterMessageWriteWord msg)
+		{
+			Run(() => m_smb_master.WriteCommand(msg.Address.Address, new byte[] { msg.CommandExtension, msg.Command }, msg.Data, 2, msg.WithPec));
+		}
+
+		public void TransferData(PmbusMasterMessageReadWord msg)
+		{
+			Run(() => msg.Data = (ushort) m_smb_master.ReadCommand(msg.Address.Address, new byte[] { msg.CommandExtension, msg.Command }, 2, msg.WithPec));
 		}
 
 		/// <summary>
