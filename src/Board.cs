@@ -71,6 +71,54 @@ namespace brabevex.I2cApi.DotNet
 		}
 
 		/// <summary>
+		/// Opens the board through the scheduler, builds the interfaces of its parts and registers
+		/// the board-added/removed callback. The creating thread is the only one that may use it.
+		/// </summary>
+		unsafe private void Init(string ip_address, UInt16 ip_port, string password)
+		{
+			System.Threading.Thread thread = System.Threading.Thread.CurrentThread;
+			m_thread_hash_code = thread.GetHashCode();
+			m_thread_name = thread.Name;
+			m_thread_stack = Environment.StackTrace;
+			CBoard* board = (CBoard*) Module1.@new((ulong) sizeof(CBoard));
+			try
+			{
+				Module1.BoardConstruct(board, ip_address, ip_port, password);
+				m_board = board;
+				m_convert_board_added_removed = (ConvertBoardAddedRemoved*) Module1.@new((ulong) sizeof(ConvertBoardAddedRemoved));
+				*((long*) m_convert_board_added_removed) = (long) System.Runtime.InteropServices.GCHandle.ToIntPtr(System.Runtime.InteropServices.GCHandle.Alloc(new Action(OnBoardAddedRemoved)));
+				Module1.BoardConstructSetCallback(m_board, (long) m_convert_board_added_removed, (long) (delegate*<ConvertBoardAddedRemoved*, void>) &ConvertBoardAddedRemoved.BoardAddedRemoved);
+				m_tracer_managed = new Tracer(Module1.BoardGetTracer(m_board));
+				m_adc_managed = new Adc(Module1.BoardGetAdc(m_board));
+				m_master_managed = new Master(Module1.BoardGetMaster(m_board));
+				m_neg_tester_managed = new NegativeTester(Module1.BoardGetNegativeTester(m_board));
+				m_tracii_cpu_managed = new TraciiCpu(Module1.BoardGetTraciiCpu(m_board));
+				m_slave_ram_enhanced = new SlaveRamEnhanced(Module1.BoardGetSlaveRamEnhanced(m_board));
+			}
+			catch (System.Exception e)
+			{
+				// What was built is released here, so the finalizer does not throw on top of this.
+				if (m_board != null)
+					NoThrowDispose();
+				else
+					Module1.delete(board);
+				GC.SuppressFinalize(this);
+				NativeException native = e as NativeException;
+				if (native != null)
+					throw ExceptionMapping.ToManaged(native);
+				throw;
+			}
+		}
+
+		/// <summary>
+		/// Gets the IP port of the scheduler on this computer (used by Board()).
+		/// </summary>
+		public static UInt16 GetSchedulerIpPort()
+		{
+			return Module1.SchedulerGetIpPort();
+		}
+
+		/// <summary>
 		/// Dispose(false) throws, so every Board has to be disposed explicitly.
 		/// </summary>
 		~Board()
@@ -150,7 +198,7 @@ namespace brabevex.I2cApi.DotNet
 				message = string.Format("{0} This object has to be destroyed by the thread with the name \"{1}\".", message, m_thread_name);
 			if (m_thread_stack != null)
 				message = string.Format("{0} The stack during creation was:\r\n{1}.", message, m_thread_stack);
-			throw new Exception(message);
+			throw new System.Exception(message);
 		}
 
 		/// <summary>
@@ -163,6 +211,47 @@ namespace brabevex.I2cApi.DotNet
 			WaitForData((int) (timeout.TotalMilliseconds * 1000));
 		}
 		
+		/// <summary>
+		/// Waits until a returning event has occured or the timeout exceeds the specified value.
+		/// </summary>
+		/// <param name="timeout">Maximum waiting time in microseconds.</param>
+		unsafe public void WaitForData(int timeout)
+		{
+			Module1.BoardWaitForData(CppBoard, timeout);
+		}
+
+		/// <summary>
+		/// Gets the hardware information of the open board.
+		/// </summary>
+		unsafe public HardwareInfo HardwareInfoOfOpenBoard
+		{
+			get
+			{
+				SBoardInfo info;
+				Module1.BoardGetInfo(CppBoard, &info);
+				HardwareInfo hw_info = new HardwareInfo();
+				hw_info.BoardType = ConvertToManagedBoardType(info.Type);
+				hw_info.TimestampTimebase = info.TimestampTimebase;
+				hw_info.Tracer = info.Tracer;
+				hw_info.Master = info.Master;
+				hw_info.Adc = info.Adc;
+				hw_info.NegativeTester = info.NegativeTester;
+				hw_info.BusTypeSmb = info.BusTypeSmb;
+				hw_info.SoftwareLicenses.Labview = info.LicenseLabview;
+				hw_info.SoftwareLicenses.Flasher = info.LicenseFlasher;
+				hw_info.SoftwareLicenses.Ird = info.LicenseIrd;
+				hw_info.ServiceContract.Tracer = ConvertFromMonthSince2000(info.ServiceContractTracer);
+				hw_info.ServiceContract.Master = ConvertFromMonthSince2000(info.ServiceContractMaster);
+				hw_info.ServiceContract.MasterHs = ConvertFromMonthSince2000(info.ServiceContractMasterHs);
+				hw_info.ServiceContract.Adc = ConvertFromMonthSince2000(info.ServiceContractAdc);
+				hw_info.ServiceContract.NegativeTester = ConvertFromMonthSince2000(info.ServiceContractNegativeTester);
+				hw_info.ServiceContract.Flasher = ConvertFromMonthSince2000(info.ServiceContractFlasher);
+				hw_info.ServiceContract.Ird = ConvertFromMonthSince2000(info.ServiceContractIrd);
+				hw_info.ServiceContract.Labview = ConvertFromMonthSince2000(info.ServiceContractLabview);
+				return hw_info;
+			}
+		}
+
 		/// <summary>
 		/// Gets the interface for the tracer device
 		/// </summary>
@@ -310,6 +399,27 @@ namespace brabevex.I2cApi.DotNet
 					return ETraciiType.CONNII_MM2;
 				case BoardType.DUMMY:
 					return ETraciiType.DUMMY;
+				default:
+					throw new NotImplementedException();
+			}
+		}
+		
+		private BoardType ConvertToManagedBoardType(ETraciiType board_type)
+		{
+			switch (board_type)
+			{
+				case ETraciiType.TRACII_XL:
+					return BoardType.TRACII_XL;
+				case ETraciiType.TRACII_XL2:
+					return BoardType.TRACII_XL2;
+				case ETraciiType.CONNII:
+					return BoardType.CONNII;
+				case ETraciiType.CONNII_MM:
+					return BoardType.CONNII_MM;
+				case ETraciiType.CONNII_MM2:
+					return BoardType.CONNII_MM2;
+				case ETraciiType.DUMMY:
+					return BoardType.DUMMY;
 				default:
 					throw new NotImplementedException();
 			}

@@ -37,6 +37,16 @@ namespace brabevex.I2cApi.DotNet
             return Encoding.UTF8.GetString(rtnArr);
         }
 
+        /// <summary>
+        /// Exchange sends raw data to the SUT, and returns the raw reply from the SUT.
+        /// </summary>
+        public unsafe byte[] Exchange(byte[] @in)
+        {
+            if (m_config_testing == null)
+                throw new ObjectDisposedException(GetType().FullName);
+            return Cpp.Module1.ConfigurationTestingExchange(m_config_testing, @in);
+        }
+
         private unsafe Cpp.CConfigurationTesting* m_config_testing;
 
         /// <summary>

@@ -2,6 +2,7 @@ namespace brabevex.I2cApi.DotNet
 {
 	using System;
 	using System.Runtime;
+	using brabevex.I2cApi.Cpp;
 
 	public class Language
 	{

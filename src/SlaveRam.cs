@@ -21,6 +21,8 @@ namespace brabevex.I2cApi.DotNet
 
 				      else m_slave_ram = (brabevex.I2cApi.Cpp.CSlaveRam*)0; }
 
+				catch (brabevex.I2cApi.Cpp.NativeException e) { throw ExceptionMapping.ToManaged(e); }
+
 				finally { if (m_slave_ram == (void*) 0) brabevex.I2cApi.Cpp.Module1.delete((void*) tmp_ptr);}
 
 				return;
@@ -37,7 +39,9 @@ namespace brabevex.I2cApi.DotNet
 			unsafe
 			{
 				// The destructor runs before the memory is freed; the field is then nulled so
-				// CheckDisposed throws afterwards.
+				// CheckDisposed throws afterwards and a second Dispose does nothing.
+				if (m_slave_ram == (void*) 0)
+					return;
 				void* ptr_to_deallocate = m_slave_ram;
 				brabevex.I2cApi.Cpp.Module1.CSlaveRam_destructor(m_slave_ram);
 				brabevex.I2cApi.Cpp.Module1.delete(ptr_to_deallocate);

@@ -1,5 +1,4 @@
 using System;
-using brabevex.DotNetTools;
 using brabevex.I2cApi.Cpp;
 
 namespace brabevex.I2cApi.DotNet
