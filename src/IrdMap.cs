@@ -7,6 +7,7 @@ namespace brabevex.I2cApi.DotNet
     /// <summary>
     /// Maps I2C addresses to the IRD files which describe the devices at these addresses.
     /// A file is searched in IrdDirectories, then as given; it is read once and kept.
+    /// A file that is a plug-in assembly (*.dll) is loaded as the address's plug-in instead.
     /// </summary>
     public sealed class IrdMap
     {
@@ -26,6 +27,11 @@ namespace brabevex.I2cApi.DotNet
         readonly Dictionary<I2cAddress, IrdDevice> m_ird_devices;
 
         /// <summary>
+        /// The plug-ins loaded so far.
+        /// </summary>
+        readonly Dictionary<I2cAddress, PlugInInterface> m_plugins;
+
+        /// <summary>
         /// Raised when an address is mapped to another IRD file.
         /// </summary>
         public event EventHandler MappingChanged;
@@ -35,6 +41,7 @@ namespace brabevex.I2cApi.DotNet
             m_ird_directories = new List<string>();
             m_ird_files = new Dictionary<I2cAddress, string>();
             m_ird_devices = new Dictionary<I2cAddress, IrdDevice>();
+            m_plugins = new Dictionary<I2cAddress, PlugInInterface>();
         }
 
         /// <summary>
@@ -74,6 +81,7 @@ namespace brabevex.I2cApi.DotNet
 
             m_ird_files[i2c_addr] = path;
             m_ird_devices.Remove(i2c_addr);
+            m_plugins.Remove(i2c_addr);
             if (MappingChanged != null)
             {
                 MappingChanged(this, EventArgs.Empty);
@@ -91,13 +99,13 @@ namespace brabevex.I2cApi.DotNet
         /// <summary>
         /// Get the device mapped to the address, read from its IRD file at the first call.
         /// </summary>
-        /// <returns>The device or null if no IRD file is mapped to the address.</returns>
+        /// <returns>The device or null if no IRD file (or a plug-in) is mapped to the address.</returns>
         /// <exception cref="ExceptionIrdMap">If the IRD file cannot be read.</exception>
         public IrdDevice GetIrdDevice(I2cAddress i2c_addr)
         {
             IrdDevice ird_device;
 
-            if (m_ird_files.ContainsKey(i2c_addr) == false)
+            if (m_ird_files.ContainsKey(i2c_addr) == false || IsPlugInFile(m_ird_files[i2c_addr]) == true)
             {
                 return null;
             }
@@ -114,6 +122,42 @@ namespace brabevex.I2cApi.DotNet
                 m_ird_devices.Add(i2c_addr, ird_device);
             }
             return ird_device;
+        }
+
+        /// <summary>
+        /// Get the plug-in mapped to the address, loaded from its assembly at the first call.
+        /// </summary>
+        /// <returns>The plug-in or null if no plug-in assembly is mapped to the address.</returns>
+        /// <exception cref="ExceptionIrdMap">If the plug-in cannot be loaded.</exception>
+        public PlugInInterface GetPlugIn(I2cAddress i2c_addr)
+        {
+            PlugInInterface plugin;
+
+            if (m_ird_files.ContainsKey(i2c_addr) == false || IsPlugInFile(m_ird_files[i2c_addr]) == false)
+            {
+                return null;
+            }
+            if (m_plugins.TryGetValue(i2c_addr, out plugin) == false)
+            {
+                try
+                {
+                    plugin = new PlugInManager().LoadAssembly(m_ird_files[i2c_addr]);
+                }
+                catch (ExceptionPlugInManager e)
+                {
+                    throw new ExceptionIrdMap(e.Message);
+                }
+                m_plugins.Add(i2c_addr, plugin);
+            }
+            return plugin;
+        }
+
+        /// <summary>
+        /// Plug-ins are assemblies (*.dll), as PlugInManager finds them.
+        /// </summary>
+        static bool IsPlugInFile(string path)
+        {
+            return string.Equals(Path.GetExtension(path), ".dll", StringComparison.OrdinalIgnoreCase);
         }
 
         /// <summary>

@@ -204,7 +204,7 @@ namespace brabevex.I2cApi.DotNet
                 {
                     switch (error.Error)
                     {
-                        case (ParsedTraceDataError.ErrorType.I2C_DRIVER_BUS_ERROR): // protocol error
+                        case (ParsedTraceDataError.ErrorType.I2C_PROTOCOL_ERROR): // protocol error
                             // set to parse errors
                             PlugInTraceError id_protocol_error = new PlugInTraceError(PlugInTraceError.Error.ERROR_I2C_PROTOCOL,
                                 new I2cAddress(), ParsedTraceData.I2cAddressComplete.I2C_ADDRESS_MISSING);
@@ -229,6 +229,45 @@ namespace brabevex.I2cApi.DotNet
                 }
             }
 
+        }
+
+        /// <summary>
+        /// One entry per address of the combined message, in message order: the description the
+        /// plug-in mapped to that address gives of all its parts. High speed handle parts are
+        /// skipped; an incomplete or not acknowledged address gives ERROR_I2C_ADDRESS, an address
+        /// without a plug-in that supports it ERROR_PLUGIN_DESCRIPTION_NA.
+        /// </summary>
+        private void ParseMessage(PlugInTraceDataContainer result)
+        {
+            List<I2cAddress> parsed_addresses = new List<I2cAddress>();
+
+            foreach (ParsedTraceDataBase part in result.ParsedMsgs)
+            {
+                ParsedTraceData msg = part as ParsedTraceData;
+                if (msg == null || IsHighSpeedHandle(msg) || parsed_addresses.Contains(msg.Address))
+                {
+                    continue;
+                }
+                if (msg.AddressComplete != ParsedTraceData.I2cAddressComplete.I2C_ADDRESS_COMPLETE
+                    || msg.AddressStatus != ParsedTraceData.I2cAddressStatus.I2C_ADDRESS_OK)
+                {
+                    result.PluginMsgs.Add(new PlugInTraceError(PlugInTraceError.Error.ERROR_I2C_ADDRESS, msg.Address, msg.AddressComplete));
+                    continue;
+                }
+                parsed_addresses.Add(msg.Address);
+
+                PlugInInterface plugin = m_ird_map.GetPlugIn(msg.Address);
+                if (plugin == null || !plugin.SupportedDevice.I2cAddresses.Exists(range => range.IsInRange(msg.Address)))
+                {
+                    result.PluginMsgs.Add(new PlugInTraceError(PlugInTraceError.Error.ERROR_PLUGIN_DESCRIPTION_NA, msg.Address, msg.AddressComplete));
+                    continue;
+                }
+                plugin.HardwareInfo = m_hwinfo;
+                using (PlugInRawTraceData raw_data = new PlugInRawTraceData(m_msgs, msg.Address, result.CombinedMsgIndex))
+                {
+                    result.PluginMsgs.Add(new PlugInTraceData(plugin.InterpretData(raw_data, result.CombinedMsgIndex), msg.Address));
+                }
+            }
         }
 
         /// <summary>
