@@ -8,7 +8,7 @@ namespace brabevex.I2cApi.DotNet
 {
     public class ExceptionPlugInManager : Exception
     {
-        public ExceptionPlugInManager(string msg, Exception inner_exception)
+        public ExceptionPlugInManager(string msg, System.Exception inner_exception)
             : base(msg, inner_exception) {}
 
         public ExceptionPlugInManager(string msg)
@@ -139,7 +139,7 @@ namespace brabevex.I2cApi.DotNet
                 plugin_interface = 
                     assembly.CreateInstance("PlugIn") as PlugInInterface;
             }
-            catch(Exception ex)
+            catch(System.Exception ex)
             {
                 throw new ExceptionPlugInManager(
                     String.Format(
@@ -201,7 +201,7 @@ namespace brabevex.I2cApi.DotNet
                     }
                     continue;
                 }
-                catch(Exception ex)
+                catch(System.Exception ex)
                 {
                     if(null != errors)
                     {
