@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Text;
 
 namespace brabevex.I2cApi.DotNet
 {
@@ -45,7 +44,7 @@ namespace brabevex.I2cApi.DotNet
 			result.ParsedRegisters = regs.ParsedRegisters.ToArray();
 
 			List<IrdTraceValueDataBase> values = new List<IrdTraceValueDataBase>();
-			List<IrdDevice.Value>[] done = { new List<IrdDevice.Value>(), new List<IrdDevice.Value>() };
+			List<string> done = new List<string>();
 
 			foreach (IrdTraceRegisterDataBase reg in regs.ParsedRegisters)
 			{
@@ -68,11 +67,12 @@ namespace brabevex.I2cApi.DotNet
 					foreach (IrdDevice.Value value in ird_device.GetValuesByRegister(record.RegIrd.Id))
 					{
 						IrdDevice.Value.Direction skipped = (direction == IrdTraceValueData.Direction.DIRECTION_TX) ? IrdDevice.Value.Direction.READ_ONLY : IrdDevice.Value.Direction.WRITE_ONLY;
-						if (value.DirectionOfValue == skipped || done[(int)direction].Contains(value))
+						string key = direction + " " + record.Address + " " + value.Id;
+						if (value.DirectionOfValue == skipped || done.Contains(key))
 						{
 							continue;
 						}
-						done[(int)direction].Add(value);
+						done.Add(key);
 						values.Add(ParseValue(regs, combined_msg_index, record, direction, value, ird_device));
 					}
 				}
