@@ -197,8 +197,8 @@ namespace brabevex.I2cApi.DotNet
 		}
 
 		/// <summary>
-		/// An integer shows its value name, else the raw value divided by the type's divider and put
-		/// through its formula; it is out of range outside the type's range.
+		/// An integer shows its value name (IrdReader gives a formula's results as value names), else
+		/// the raw value divided by the type's divider; it is out of range outside the type's range.
 		/// </summary>
 		private static void ParseInt(uint raw, IrdDevice.Value value, IrdDevice.TypeInt type_int, IrdTraceValueData result)
 		{
@@ -229,17 +229,7 @@ namespace brabevex.I2cApi.DotNet
 				return;
 			}
 
-			number = number / type_int.Divider;
-			if (!String.IsNullOrEmpty(type_int.Formula))
-			{
-				MathExpression expression = new MathExpression();
-				expression.CultureInfo = CultureInfo.InvariantCulture;
-				expression.VariableNames = new string[] { "x" };
-				Dictionary<string, double> variables = new Dictionary<string, double>();
-				variables["x"] = number;
-				number = expression.Parse(type_int.Formula).Calculate(variables);
-			}
-			result.ValueString = number.ToString(CultureInfo.CurrentCulture);
+			result.ValueString = (number / type_int.Divider).ToString(CultureInfo.CurrentCulture);
 		}
 	}
 }
