@@ -2,7 +2,6 @@ namespace brabevex.I2cApi.DotNet
 {
 	using System;
 	using System.Collections.Generic;
-	using System.Linq;
 	using brabevex.I2cApi.Cpp;
 	
 	/// <summary>
@@ -80,7 +79,7 @@ namespace brabevex.I2cApi.DotNet
 						else if (segments[i].RxData != null)
 						{
 							msgs[i].Data.Clear();
-							msgs[i].Data.AddRange(segments[i].RxData.Take(segments[i].BytesTransferred));
+							msgs[i].Data.AddRange(segments[i].RxData);
 						}
 					}
 				}
