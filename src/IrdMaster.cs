@@ -90,6 +90,57 @@ namespace brabevex.I2cApi.DotNet
                 get { return m_value; }
             }
 
+			#region Calculate power-on default
+
+			/// <summary>
+			/// The power-on default is cut from the por of the value's source registers (least
+			/// significant byte first, as a read of them gives it) in the form the message stores for
+			/// the type: uint, char, string or byte list. It stays null when the value has no type,
+			/// no sources, or a source register without por.
+			/// </summary>
+			private void CalculatePor(IrdDevice ird_device)
+			{
+				m_por = null;
+				Dictionary<IrdDevice.Register, byte[]> reg_data = new Dictionary<IrdDevice.Register, byte[]>();
+				foreach (IrdDevice.Value.Source src in m_value.Sources)
+				{
+					IrdDevice.Register reg = ird_device.Registers[src.Reg];
+					if (!reg.PorAvailable)
+					{
+						return;
+					}
+					byte[] por = new byte[IrdMasterTx.RegisterLength(reg, ird_device)];
+					for (int i = 0; i < por.Length && i < 4; i++)
+					{
+						por[i] = (byte)(reg.Por >> (8 * i));
+					}
+					reg_data[reg] = por;
+				}
+				if (reg_data.Count == 0)
+				{
+					return;
+				}
+
+				if (m_type is IrdDevice.TypeInt)
+				{
+					m_por = IrdMasterValueDataParser.ParseUInt32(reg_data, m_value, ird_device);
+				}
+				else if (m_type is IrdDevice.TypeAscii)
+				{
+					m_por = (char)IrdMasterValueDataParser.ParseUInt32(reg_data, m_value, ird_device);
+				}
+				else if (m_type is IrdDevice.TypeString)
+				{
+					m_por = IrdMasterValueDataParser.ParseString(reg_data, m_value, ird_device);
+				}
+				else if (m_type is IrdDevice.TypeArray)
+				{
+					m_por = new List<byte>(IrdMasterValueDataParser.ParseArray(reg_data, m_value, ird_device));
+				}
+			}
+
+			#endregion
+
 			#region Calculate process call
 
 			/// <summary>

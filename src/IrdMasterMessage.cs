@@ -142,8 +142,7 @@ namespace brabevex.I2cApi.DotNet
                 throw new ExceptionIrdMaster("This specified character is not valid.");
             }
 
-            // Stored as a boxed char. get_DataAsString, and the SetDefaultData default, use a
-            // string for ASCII fields instead, so readers must expect either form.
+            // Stored as a boxed char, as get_DataAsAscii reads it.
             m_data[index] = data;
         }
 
@@ -155,6 +154,28 @@ namespace brabevex.I2cApi.DotNet
         public char get_DataAsAscii(string id)
         {
             return get_DataAsAscii(FindValueIndexById(id));
+        }
+
+        /// <summary>
+        /// Returns the data as char using the index of the ValueGroup.
+        /// </summary>
+        /// <param name="index">Index of the ValueGroup.</param>
+        /// <exception cref="ExceptionIrdMaster">Thrown if the index is invalid or ValueGroup data is not of type ASCII or no data is available.</exception>
+        public char get_DataAsAscii(int index)
+        {
+            CheckDirection(index);
+
+            if (m_data[index] == null)
+            {
+                throw new ExceptionIrdMaster("No data available.");
+            }
+
+            if ((get_Type(index) as IrdDevice.TypeAscii) == null)
+            {
+                throw new ExceptionIrdMaster("This value is not of type ASCII.");
+            }
+
+            return (char)m_data[index];
         }
 
         /// <summary>
@@ -380,6 +401,34 @@ namespace brabevex.I2cApi.DotNet
             return get_DataAsUInt(FindValueIndexById(id));
         }
 
+        /// <summary>
+        /// Returns the data as unsigned integer using the index of the ValueGroup.
+        /// </summary>
+        /// <param name="index">Index of the ValueGroup.</param>
+        /// <exception cref="ExceptionIrdMaster">Thrown if the index is invalid or ValueGroup data is not of type unsigned int or no data is available.</exception>
+        public uint get_DataAsUInt(int index)
+        {
+            CheckDirection(index);
+
+            if (m_data[index] == null)
+            {
+                throw new ExceptionIrdMaster("No data available.");
+            }
+
+            IrdDevice.TypeInt type = get_Type(index) as IrdDevice.TypeInt;
+            if (type == null)
+            {
+                throw new ExceptionIrdMaster("This value is not of type integer.");
+            }
+
+            if (type.SignedValue)
+            {
+                throw new ExceptionIrdMaster("This value is a signed value.");
+            }
+
+            return (uint)m_data[index];
+        }
+
 
         /// <summary>
         /// Sets or returns data of a ValueGroup with type signed integer using the identifier of the ValueGroup.
@@ -547,16 +596,11 @@ namespace brabevex.I2cApi.DotNet
                             // types. It picks the lower end of the signed range as the default.
                             if (typeInt.SignedValue == ONLY_POSITIVE_VALUES)
                             {
-                                // This default is a boxed int, not the uint the indexer setter
-                                // stores. Reading it back through the integer getter, which
-                                // unboxes to uint, throws InvalidCastException.
-                                m_data[i] = typeInt.StartRangeS;
+                                // Stored as uint, as the indexer setter stores signed values.
+                                m_data[i] = unchecked((uint)typeInt.StartRangeS);
                             }
                             else
                             {
-                                // The unboxing rule applies here as well. The getter only succeeds
-                                // if StartRangeU is itself of type uint, because a boxed value can
-                                // only be unboxed to its exact type.
                                 m_data[i] = typeInt.StartRangeU;
                             }
                         }
@@ -571,10 +615,9 @@ namespace brabevex.I2cApi.DotNet
                             if (typeAscii != null)
                             {
                                 // The ASCII default is the first character of the first allowed
-                                // range, but it is stored as a string produced by
-                                // ConvertFromUtf32, not as a char. It requires Ranges to contain
-                                // at least one entry, and the start must be a valid code point.
-                                m_data[i] = char.ConvertFromUtf32((int)typeAscii.Ranges[0].Start);
+                                // range, stored as a char like set_DataAsAscii does. It requires
+                                // Ranges to contain at least one entry.
+                                m_data[i] = (char)typeAscii.Ranges[0].Start;
                             }
                             else if (value.Type is IrdDevice.TypeString)
                             {

@@ -47,7 +47,7 @@ namespace brabevex.I2cApi.DotNet
 			// Attention SB master versus I2C match
 			Dictionary<IrdDevice.Register, SmbMasterMessage> smb_reg_msgs = null;
 			Dictionary<IrdDevice.Register, MasterMessageList> i2c_reg_msgs = null;
-			if (ird_device.I2cBusType == IrdDevice.BusType.I2C_BUS)
+			if (ird_device.I2cBusType == IrdDevice.BusType.I2C)
 			{
 				i2c_reg_msgs = new Dictionary<IrdDevice.Register, MasterMessageList>();
 			}
@@ -59,7 +59,7 @@ namespace brabevex.I2cApi.DotNet
 			List<MasterMessageList>  i2c_masters = null;
 			List<SmbMasterMessage> smb_masters = null;
 
-			if (ird_device.I2cBusType == IrdDevice.BusType.I2C_BUS)
+			if (ird_device.I2cBusType == IrdDevice.BusType.I2C)
 			{
 				// The I2C path keys each register to its message list so the received bytes can be
 				// found again after the transfer.
@@ -73,7 +73,7 @@ namespace brabevex.I2cApi.DotNet
 			//////////////////////////////// 
 			// Transfer the registers
 			////////////////////////////////
-			if (ird_device.I2cBusType == IrdDevice.BusType.I2C_BUS)
+			if (ird_device.I2cBusType == IrdDevice.BusType.I2C)
 			{
 				TransferMasterMsgs( i2c_masters);
 			}
@@ -85,7 +85,7 @@ namespace brabevex.I2cApi.DotNet
 			// The dictionary is keyed by register object, not by name, and each value's parser
 			// looks up its own source registers here.
 			Dictionary<IrdDevice.Register, byte[]> reg_data;
-			if (ird_device.I2cBusType == IrdDevice.BusType.I2C_BUS)
+			if (ird_device.I2cBusType == IrdDevice.BusType.I2C)
 			{
 				reg_data = ConvertI2cMsgToArray(i2c_reg_msgs);
 			}
@@ -109,44 +109,53 @@ namespace brabevex.I2cApi.DotNet
 				{
 					continue;
 				}
+				StoreValue(msg, loop, reg_data, ird_device);
+			}
+		}
 
-				IrdDevice.Type value_type = value.Type;
+		/// <summary>
+		/// Parses the value at index of msg from the register data and stores it in msg in the form
+		/// of its type (IrdMasterTx stores the reply of a process call with it too).
+		/// </summary>
+		internal static void StoreValue(IrdMasterMessage msg, int loop, Dictionary<IrdDevice.Register, byte[]> reg_data, IrdDevice ird_device)
+		{
+			IrdMaster.Value value = msg.ValueGroup[loop];
+			IrdDevice.Type value_type = value.Type;
 
-				IrdDevice.TypeInt ps = value_type as IrdDevice.TypeInt;
-				if (ps != null)
+			IrdDevice.TypeInt ps = value_type as IrdDevice.TypeInt;
+			if (ps != null)
+			{
+				if (ps.SignedValue == false)
 				{
-					if (ps.SignedValue == false)
-					{
-						// Unsigned ints keep the full 32-bit pattern, so for example 0xFFFFFFFF is
-						// stored as 4294967295.
-						uint data = (uint) IrdMasterValueDataParser.ParseUInt32(reg_data, value.IrdValue, ird_device);
-						msg.set_DataAsUInt(loop, data);
-					}
-					else // assume SignedValue == true
-					{
-						// The same 32-bit pattern is reinterpreted as signed, so 0xFFFFFFFF
-						// becomes -1. Any sign extension of narrower fields is left to the parser.
-						int data = (int) (IrdMasterValueDataParser.ParseUInt32(reg_data, value.IrdValue, ird_device));
-						msg[loop] = data;
-					}
+					// Unsigned ints keep the full 32-bit pattern, so for example 0xFFFFFFFF is
+					// stored as 4294967295.
+					uint data = (uint) IrdMasterValueDataParser.ParseUInt32(reg_data, value.IrdValue, ird_device);
+					msg.set_DataAsUInt(loop, data);
 				}
-				else if (value_type is IrdDevice.TypeString)
+				else // assume SignedValue == true
 				{
-					string data = (string) (IrdMasterValueDataParser.ParseString(reg_data, value.IrdValue, ird_device));
-					msg.set_DataAsString(loop, data);
+					// The same 32-bit pattern is reinterpreted as signed, so 0xFFFFFFFF
+					// becomes -1. Any sign extension of narrower fields is left to the parser.
+					int data = (int) (IrdMasterValueDataParser.ParseUInt32(reg_data, value.IrdValue, ird_device));
+					msg[loop] = data;
 				}
-				else if (value_type is IrdDevice.TypeArray)
-				{
-					byte[] data = IrdMasterValueDataParser.ParseArray(reg_data, value.IrdValue, ird_device);
-					msg.set_DataAsArray(loop, new System.Collections.Generic.List<byte>(data));
-				}
-				else if (value_type is IrdDevice.TypeAscii)
-				{
-					// The low 16 bits of the parsed value become the character. For example, 0x41
-					// becomes 'A'.
-					uint data = IrdMasterValueDataParser.ParseUInt32(reg_data, value.IrdValue, ird_device);
-					msg.set_DataAsAscii(loop, (char) data);
-				}
+			}
+			else if (value_type is IrdDevice.TypeString)
+			{
+				string data = (string) (IrdMasterValueDataParser.ParseString(reg_data, value.IrdValue, ird_device));
+				msg.set_DataAsString(loop, data);
+			}
+			else if (value_type is IrdDevice.TypeArray)
+			{
+				byte[] data = IrdMasterValueDataParser.ParseArray(reg_data, value.IrdValue, ird_device);
+				msg.set_DataAsArray(loop, new System.Collections.Generic.List<byte>(data));
+			}
+			else if (value_type is IrdDevice.TypeAscii)
+			{
+				// The low 16 bits of the parsed value become the character. For example, 0x41
+				// becomes 'A'.
+				uint data = IrdMasterValueDataParser.ParseUInt32(reg_data, value.IrdValue, ird_device);
+				msg.set_DataAsAscii(loop, (char) data);
 			}
 		}
 
@@ -276,6 +285,10 @@ namespace brabevex.I2cApi.DotNet
 
 					case IrdDevice.Register.Format.DWORD:
 						master_message_rx.NumberOfBytes = (uint) 4;
+						break;
+
+					case IrdDevice.Register.Format.BLOCK:
+						master_message_rx.NumberOfBytes = (uint) IrdMasterTx.RegisterLength(reg, ird_device);
 						break;
  
 					default:
@@ -409,6 +422,7 @@ namespace brabevex.I2cApi.DotNet
 					case IrdDevice.Register.Format.BYTE:
 					case IrdDevice.Register.Format.WORD:
 					case IrdDevice.Register.Format.DWORD:
+					case IrdDevice.Register.Format.BLOCK:
 						read_result = rx_msg_list[1].Data.ToArray();
 						break;
 

@@ -106,5 +106,86 @@ namespace brabevex.I2cApi.DotNet
 			}
 			return bits;
 		}
+
+		/// <summary>
+		/// The inverse of ParseUInt32: puts data into the bits of the value's sources (Offset and BCD
+		/// undone; bits past the value's width are dropped).
+		/// </summary>
+		public static void ComposeUInt32(Dictionary<IrdDevice.Register, byte[]> reg_data, IrdDevice.Value value, IrdDevice ird_device, uint data)
+		{
+			if (value.Offset >= 0)
+			{
+				data = IsSigned(value, ird_device) ? (uint)((int)data >> value.Offset) : data >> value.Offset;
+			}
+			else
+			{
+				data <<= -value.Offset;
+			}
+
+			if (value.Bcd)
+			{
+				uint bcd = 0;
+				for (int shift = 0; data != 0 && shift < 32; data /= 10, shift += 4)
+				{
+					bcd |= (data % 10) << shift;
+				}
+				data = bcd;
+			}
+
+			List<bool> bits = new List<bool>();
+			for (int i = 0; i < 32; i++)
+			{
+				bits.Add(((data >> i) & 1) != 0);
+			}
+			SetBits(reg_data, value, ird_device, bits);
+		}
+
+		/// <summary>
+		/// The inverse of ParseString: one character per element, the elements left over stay zero.
+		/// </summary>
+		public static void ComposeString(Dictionary<IrdDevice.Register, byte[]> reg_data, IrdDevice.Value value, IrdDevice ird_device, string data)
+		{
+			List<byte> elements = new List<byte>();
+			foreach (char c in data)
+			{
+				elements.Add((byte)c);
+			}
+			ComposeArray(reg_data, value, ird_device, elements);
+		}
+
+		/// <summary>
+		/// The inverse of ParseArray: ElementWidth bits per element, the elements left over stay zero.
+		/// </summary>
+		public static void ComposeArray(Dictionary<IrdDevice.Register, byte[]> reg_data, IrdDevice.Value value, IrdDevice ird_device, IList<byte> data)
+		{
+			List<bool> bits = new List<bool>();
+			foreach (byte element in data)
+			{
+				for (int bit = 0; bit < value.ElementWidth; bit++)
+				{
+					bits.Add(((element >> bit) & 1) != 0);
+				}
+			}
+			SetBits(reg_data, value, ird_device, bits);
+		}
+
+		/// <summary>
+		/// Writes bits, lowest first, into the bits of the value's sources that GetBits reads; the
+		/// source bits past the given ones are cleared.
+		/// </summary>
+		private static void SetBits(Dictionary<IrdDevice.Register, byte[]> reg_data, IrdDevice.Value value, IrdDevice ird_device, List<bool> bits)
+		{
+			int index = 0;
+			foreach (IrdDevice.Value.Source source in value.Sources)
+			{
+				byte[] data = reg_data[ird_device.Registers[source.Reg]];
+				long stop = Math.Min(source.StopByte, data.Length - 1L) * 8 + source.StopBit;
+				for (long bit = source.StartByte * 8L + source.StartBit; bit <= stop; bit++, index++)
+				{
+					byte mask = (byte)(1 << (int)(bit % 8));
+					data[bit / 8] = (index < bits.Count && bits[index]) ? (byte)(data[bit / 8] | mask) : (byte)(data[bit / 8] & ~mask);
+				}
+			}
+		}
 	}
 }
