@@ -201,7 +201,7 @@ namespace brabevex.I2cApi.DotNet
                     }
                     continue;
                 }
-                catch(System.Exception ex)
+                catch(Exception ex)
                 {
                     if(null != errors)
                     {
