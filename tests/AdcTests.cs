@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using brabevex.I2cApi.DotNet;
@@ -10,7 +11,6 @@ namespace brabevex.I2cApi.DotNet.Tests
 		[Fact]
 		public void CapturesOfMasterTransfersGoIntoTheList()
 		{
-			string[] temp_files = Directory.GetFiles(Path.GetTempPath());
 			using (Board board = new Board())
 			using (AdcDataList list = new AdcDataList())
 			{
@@ -22,8 +22,10 @@ namespace brabevex.I2cApi.DotNet.Tests
 				adc.TransmissionCompletion += (sender, e) => transmitted++;
 				MasterMessageTx msg = new MasterMessageTx(new I2cAddress(0x50, false), new byte[] { 0x10, 0xA5 });
 
+				string[] temp_files = Directory.GetFiles(Path.GetTempPath());
 				adc.TransferData();
 				board.Master.TransferData(msg);
+				string[] first_new_files = Directory.GetFiles(Path.GetTempPath()).Except(temp_files).ToArray();
 				AdcData asked = new AdcData();
 				asked.SamplingRate = 1000000;
 				asked.Pretrigger = 100;
@@ -57,14 +59,33 @@ namespace brabevex.I2cApi.DotNet.Tests
 				AdcData[] found = list.GetAdcDataByTimestampRange(first.TimestampStop + 1, second.TimestampStop);
 				Assert.Equal(new[] { second.TimestampStart }, found.Select(data => data.TimestampStart));
 
-				string[] first_files = Directory.GetFiles(Path.GetTempPath()).Except(temp_files)
-					.Where(file => File.ReadAllBytes(file).SequenceEqual(first.DataScl) || File.ReadAllBytes(file).SequenceEqual(first.DataSda)).ToArray();
+				string[] first_files = first_new_files.Where(file => Holds(file, first.DataScl) || Holds(file, first.DataSda)).ToArray();
 				Assert.Equal(2, first_files.Length);
 				list.RemoveOlderThanTimestamp(first.TimestampStop + 1);
 				Assert.Single(list);
 				Assert.DoesNotContain(first_files, File.Exists);
 				Assert.Equal(second.TimestampStart, list.get_Item(0).TimestampStart);
 				Assert.Equal(second.DataSda, list.get_Item(0).DataSda);
+			}
+		}
+
+		/// <summary>
+		/// Other tests and programs create and delete files in the temp directory meanwhile: one
+		/// gone or not readable is not the list's.
+		/// </summary>
+		static bool Holds(string file, byte[] data)
+		{
+			try
+			{
+				return File.ReadAllBytes(file).SequenceEqual(data);
+			}
+			catch (IOException)
+			{
+				return false;
+			}
+			catch (UnauthorizedAccessException)
+			{
+				return false;
 			}
 		}
 	}
