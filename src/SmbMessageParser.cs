@@ -467,7 +467,7 @@ namespace brabevex.I2cApi.DotNet {
             /// <summary>
             /// Returns the type registered for the command, or null when the command is not mapped.
             /// </summary>
-            public MessageType? GetMessageType(byte command) {
+            internal MessageType? GetMessageType(byte command) {
                 Object type = m_mapping[command];
                 if(type == null) return null;
                 return (MessageType)type;

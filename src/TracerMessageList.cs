@@ -74,14 +74,6 @@ namespace brabevex.I2cApi.DotNet
 			get { return (int) (m_first_element_index + m_msgs.Count - 1); }
 		}
 
-		/// <summary>
-		/// Number of visible records.
-		/// </summary>
-		public int Count
-		{
-			get { return m_msgs.Count; }
-		}
-
 		internal void Add(TracerMessage msg)
 		{
 			m_write_cache.Add(msg);
