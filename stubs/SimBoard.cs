@@ -87,8 +87,12 @@ namespace brabevex.I2cApi.Cpp
 
 		internal void SetCallback(long converter, long method)
 		{
-			m_converter = converter;
-			m_method = method;
+			// SetPlugged calls back under this lock: once cleared, no call reaches a freed converter.
+			lock (s_boards)
+			{
+				m_converter = converter;
+				m_method = method;
+			}
 		}
 
 		/// <summary>
@@ -97,18 +101,16 @@ namespace brabevex.I2cApi.Cpp
 		/// </summary>
 		internal static void SetPlugged(bool plugged)
 		{
-			List<SimBoard> boards;
 			lock (s_boards)
 			{
 				if (plugged == s_plugged)
 					return;
 				s_plugged = plugged;
-				boards = new List<SimBoard>(s_boards);
-			}
-			foreach (SimBoard board in boards)
-			{
-				if (board.m_converter != 0 && board.m_method != 0)
-					((delegate*<ConvertBoardAddedRemoved*, void>) board.m_method)((ConvertBoardAddedRemoved*) board.m_converter);
+				foreach (SimBoard board in new List<SimBoard>(s_boards))
+				{
+					if (board.m_converter != 0 && board.m_method != 0)
+						((delegate*<ConvertBoardAddedRemoved*, void>) board.m_method)((ConvertBoardAddedRemoved*) board.m_converter);
+				}
 			}
 		}
 
