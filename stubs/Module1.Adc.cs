@@ -17,8 +17,8 @@ namespace brabevex.I2cApi.Cpp
 	/// <summary>
 	/// Native sample record of one capture. sampling_rate and pretrigger are asked for on the start
 	/// of a capture and hold the values used once it is done; data_scl and data_sda hold count
-	/// samples each (0 is low, data_max is high). The timestamps are in ns of the simulated clock,
-	/// the board's timestamp timebase, as the tracer's.
+	/// samples each (0 is low, data_max is high). The timestamps are in µs of the simulated clock,
+	/// as AdcData documents them.
 	/// </summary>
 	public unsafe struct SAdcData
 	{
@@ -107,8 +107,8 @@ namespace brabevex.I2cApi.Cpp
 			data->data_max = DATA_MAX;
 			data->sampling_rate = m_sampling_rate;
 			data->pretrigger = (ushort) pretrigger;
-			data->timestamp_start = (ulong) window_ns;
-			data->timestamp_stop = (ulong) (window_ns + (SAMPLING_DEPTH - 1) * period_ns);
+			data->timestamp_start = (ulong) window_ns / 1000;
+			data->timestamp_stop = (ulong) (window_ns + (SAMPLING_DEPTH - 1) * period_ns) / 1000;
 			ulong bit_ns = 1000000000UL / transfer.BitrateHz;
 			int event_index = 0;
 			ulong event_start = transfer.StartNs;
