@@ -22,10 +22,12 @@ namespace brabevex.I2cApi.DotNet.Tests
 				adc.TransmissionCompletion += (sender, e) => transmitted++;
 				MasterMessageTx msg = new MasterMessageTx(new I2cAddress(0x50, false), new byte[] { 0x10, 0xA5 });
 
-				string[] temp_files = Directory.GetFiles(Path.GetTempPath());
+				// The list keeps its captures in GetTempFileName files; other names (e.g. the named
+				// pipes of running .NET processes, whose read blocks) are not the list's.
+				string[] temp_files = Directory.GetFiles(Path.GetTempPath(), "tmp*.tmp");
 				adc.TransferData();
 				board.Master.TransferData(msg);
-				string[] first_new_files = Directory.GetFiles(Path.GetTempPath()).Except(temp_files).ToArray();
+				string[] first_new_files = Directory.GetFiles(Path.GetTempPath(), "tmp*.tmp").Except(temp_files).ToArray();
 				AdcData asked = new AdcData();
 				asked.SamplingRate = 1000000;
 				asked.Pretrigger = 100;
