@@ -309,17 +309,7 @@ namespace brabevex.I2cApi.DotNet
                     
                 if (ird_device.AutoIncrement)
                 {
-                    reg = reg + 1;
-
-                    // handle overflow
-                    if (ird_device.SubAddrWidth == 1)
-                    {
-                        reg &= 0xFF;
-                    }
-                    else if (ird_device.SubAddrWidth == 2)
-                    {
-                        reg &= 0xFFFF;
-                    }
+                    reg = NextSubAddr(ird_device, reg);
                 }
 
                 if(current_msg_data_pos == current_msg_data_pos_old)
@@ -347,6 +337,25 @@ namespace brabevex.I2cApi.DotNet
             {
                 m_current_reg[msg.Address] = reg;
             }
+        }
+
+        /// <summary>
+        /// The sub-address after reg with auto increment; it wraps at the device's sub-address width.
+        /// </summary>
+        private static UInt32 NextSubAddr(IrdDevice ird_device, UInt32 reg)
+        {
+            reg = reg + 1;
+
+            // handle overflow
+            if (ird_device.SubAddrWidth == 1)
+            {
+                reg &= 0xFF;
+            }
+            else if (ird_device.SubAddrWidth == 2)
+            {
+                reg &= 0xFFFF;
+            }
+            return reg;
         }
 
         /// <summary>
@@ -420,17 +429,7 @@ namespace brabevex.I2cApi.DotNet
 
                 if (ird_device.AutoIncrement)
                 {
-                    reg = reg + 1;
-
-                    // handle overflow
-                    if (ird_device.SubAddrWidth == 1)
-                    {
-                        reg &= 0xFF;
-                    }
-                    else if (ird_device.SubAddrWidth == 2)
-                    {
-                        reg &= 0xFFFF;
-                    }
+                    reg = NextSubAddr(ird_device, reg);
                 }
             }
 
