@@ -248,13 +248,13 @@ public sealed partial class AdcDataList : IReadOnlyList<AdcData>, IDisposable
         for (i = 0; i < this.m_data.Count; i++)
         {
             var data = this.m_data[i];
-            if (data.timestamp_stop >= timestamp_start)
-            {
-                indices.Add(i);
-            }
             if (data.timestamp_start > timestamp_stop)
             {
                 break;
+            }
+            if (data.timestamp_stop >= timestamp_start)
+            {
+                indices.Add(i);
             }
         }
         return indices.ToArray();

@@ -169,7 +169,7 @@ namespace brabevex.I2cApi.DotNet
 			{
 				if( m_seconds > 0 )
 				{
-					double freq_hz = m_milliseconds/(double) 1000+ 1000/(double) m_seconds;
+					double freq_hz = 1000/(m_milliseconds/(double) 1000+m_seconds);
 					if( freq_hz < 1000 )
 						return string.Format("{0:F2} mHz",freq_hz);
 					return string.Format("{0:F2} Hz",freq_hz/(double)1000);

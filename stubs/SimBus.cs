@@ -18,7 +18,8 @@ namespace brabevex.I2cApi.Cpp
 	}
 
 	/// <summary>
-	/// One bus condition or byte (with its acknowledge bit) at a time of the simulated clock.
+	/// One bus condition or byte (with its acknowledge bit) at a time of the simulated clock: a
+	/// condition when it begins, a byte when its acknowledge bit ends (it has been received).
 	/// </summary>
 	public struct SimBusEvent
 	{
@@ -85,9 +86,14 @@ namespace brabevex.I2cApi.Cpp
 		private byte m_pointer;
 		private byte m_pec;
 		private SimTransfer m_transfer;
+		/// <summary>
+		/// The last transfer ended without STOP: the bus is still held, the next begins with a
+		/// REPEATED START.
+		/// </summary>
+		private bool m_held;
 
 		/// <summary>
-		/// Runs one transfer (START, the segments with a REPEATED START between them, STOP when
+		/// Runs one transfer (START, or REPEATED START on a held bus, the segments with a REPEATED START between them, STOP when
 		/// stop is set). A NACK, or progress(current_data_bytes, max_data_bytes) returning false,
 		/// ends it with a STOP.
 		/// </summary>
@@ -110,7 +116,7 @@ namespace brabevex.I2cApi.Cpp
 				for (int i = 0; i < segments.Count && !ended; i++)
 				{
 					SimSegment segment = segments[i];
-					Condition(i == 0 ? SimBusEventKind.START : SimBusEventKind.REPEATED_START);
+					Condition(i == 0 && !m_held ? SimBusEventKind.START : SimBusEventKind.REPEATED_START);
 					// A 10 bit address starts with 11110xx; no 10 bit slave is on the bus.
 					byte address_byte = segment.TenBit
 						? (byte) (0xF0 | ((segment.Address >> 7) & 0x06) | (segment.Read ? 1 : 0))
@@ -166,6 +172,7 @@ namespace brabevex.I2cApi.Cpp
 				}
 				if (stop || ended)
 					Condition(SimBusEventKind.STOP);
+				m_held = !stop && !ended;
 				m_transfer.StopNs = NowNs;
 				SimTransfer transfer = m_transfer;
 				Action<SimTransfer> handler = Transferred;
@@ -193,12 +200,12 @@ namespace brabevex.I2cApi.Cpp
 		{
 			SimBusEvent bus_event = new SimBusEvent();
 			bus_event.Kind = SimBusEventKind.BYTE;
+			NowNs += 9 * BitNs;
 			bus_event.TimeNs = NowNs;
 			bus_event.Value = value;
 			bus_event.Ack = ack;
 			bus_event.IsAddress = is_address;
 			m_transfer.Events.Add(bus_event);
-			NowNs += 9 * BitNs;
 			// SMBus PEC: CRC-8, polynomial x^8 + x^2 + x + 1, over every byte of the transfer.
 			m_pec ^= value;
 			for (int bit = 0; bit < 8; bit++)

@@ -28,6 +28,8 @@ namespace brabevex.I2cApi.DotNet.Tests
 				adc.TransferData();
 				board.Master.TransferData(msg);
 				string[] first_new_files = Directory.GetFiles(Path.GetTempPath(), "tmp*.tmp").Except(temp_files).ToArray();
+				// 30 bytes read take 2.8 ms: the second capture begins after the first one ends.
+				board.Master.TransferData(new MasterMessageRx(msg.Address, 30));
 				AdcData asked = new AdcData();
 				asked.SamplingRate = 1000000;
 				asked.Pretrigger = 100;
@@ -60,6 +62,9 @@ namespace brabevex.I2cApi.DotNet.Tests
 				Assert.Null(list.GetAdcDataByTimestamp(second.TimestampStop + 1));
 				AdcData[] found = list.GetAdcDataByTimestampRange(first.TimestampStop + 1, second.TimestampStop);
 				Assert.Equal(new[] { second.TimestampStart }, found.Select(data => data.TimestampStart));
+				// A range that ends before a capture starts, and one in the gap between two captures.
+				Assert.Equal(new[] { 0 }, list.GetIndicesByTimestampRange(first.TimestampStart, second.TimestampStart - 1));
+				Assert.Empty(list.GetAdcDataByTimestampRange(first.TimestampStop + 1, second.TimestampStart - 1));
 
 				string[] first_files = first_new_files.Where(file => Holds(file, first.DataScl) || Holds(file, first.DataSda)).ToArray();
 				Assert.Equal(2, first_files.Length);

@@ -72,6 +72,34 @@ namespace brabevex.I2cApi.DotNet.Tests
 		}
 
 		[Fact]
+		public void PartsUpToARepeatedStartKeepTheirLastByteAndAHeldBusJoinsTheNextTransfer()
+		{
+			I2cAddress slave = new I2cAddress(0x50, false);
+			using (Board board = new Board())
+			using (TracerMessageList list = new TracerMessageList())
+			{
+				board.Tracer.TracerMsgList = list;
+				board.Master.TransferData(new MasterMessageList { new MasterMessageTx(slave, new byte[] { 0x41 }), new MasterMessageRx(slave, 3) });
+				MasterMessageTx held = new MasterMessageTx(slave, new byte[] { 0x42, 0x99 });
+				held.WeakTermination = true;
+				board.Master.TransferData(held);
+				board.Master.TransferData(new MasterMessageList { new MasterMessageTx(slave, new byte[] { 0x42 }), new MasterMessageRx(slave, 1) });
+				board.Tracer.ReceiveMessages();
+
+				ParsedTracerMessageList parsed = new ParsedTracerMessageList(list, 16);
+				Assert.Equal(5, parsed.Count);
+				Assert.Equal(2, parsed.CompleteMessageCount);
+				Assert.Equal(3, parsed.GetCompleteMessage(1).Length);
+				Assert.Equal(new byte[] { 0x99 }, Msg(parsed, 4).Data);
+				FormattedTraceData formatted = new FormattedTraceData(parsed, board.HardwareInfoOfOpenBoard);
+				// START bit, address byte and data byte up to the repeated START: 10 µs + 2 * 90 µs.
+				Assert.Equal("190.00 µs", formatted.GetMsgTime(0));
+				Assert.Equal("", formatted.GetIdleTime(1));
+				Assert.Equal("", formatted.GetIdleTime(3));
+			}
+		}
+
+		[Fact]
 		public void LongTraceKeepsWorkingWhenOldRecordsAreRemoved()
 		{
 			string temp_path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());

@@ -33,6 +33,7 @@ namespace brabevex.I2cApi.DotNet.Tests
 			Assert.Equal("1:02 h", t.ToString());
 			Assert.Equal("2.50 s", new ParsedTimestamp(2500000UL, 1000000).ToString());
 			Assert.Equal("", new ParsedTimestamp(0UL, 1000000).ToString());
+			Assert.Equal("400.00 mHz", new ParsedTimestamp(2500000UL, 1000000).ToStringFrequency());
 		}
 
 		[Fact]
