@@ -49,6 +49,9 @@ namespace brabevex.I2cApi.DotNet
 
       m_init = new StringBuilder ();
       m_used_prop_names.Clear ();
+      m_get_value_int_needed = m_set_value_int_needed = m_get_value_uint_needed = m_set_value_uint_needed = false;
+      m_get_value_ascii_needed = m_set_value_ascii_needed = m_get_value_string_needed = m_set_value_string_needed = false;
+      m_get_value_array_needed = m_set_value_array_needed = m_trigger_value_empty_needed = false;
       m_stream = new StreamWriter (cs_path);
       try
       {

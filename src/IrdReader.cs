@@ -156,7 +156,7 @@ namespace brabevex.I2cApi.DotNet
             {
                 throw this.CreateStandardExceptionWithLine(e.Message, e.LineNumber);
             }
-            catch (Exception e)
+            catch (System.Exception e)
             {
                 throw this.CreateStandardException(e.Message);
             }
@@ -199,7 +199,7 @@ namespace brabevex.I2cApi.DotNet
             {
                 throw this.CreateStandardExceptionWithLine(e.Message, e.LineNumber);
             }
-            catch (Exception e)
+            catch (System.Exception e)
             {
                 throw this.CreateStandardException(e.Message);
             }

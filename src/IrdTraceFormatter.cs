@@ -1421,10 +1421,10 @@ namespace brabevex.I2cApi.DotNet
 			{
 				case IrdTraceValueError.Type.TYPE_REGISTER:
 					{
-						// Register-level errors reuse the register error texts. A missing address
-						// is passed so that no address fields are set on that temporary message;
-						// the value message's own address is already filled in above.
-						RegisterMessageError err = GetRegisterMsgBackend(new IrdTraceRegisterError(msg.ErrorRegister, new I2cAddress(), ParsedTraceData.I2cAddressComplete.I2C_ADDRESS_MISSING));
+						// Register-level errors reuse the register error texts. The value message's
+						// address is passed, so that an address error tells NACK from Missing as the
+						// register line does; the value message's own address is already filled in above.
+						RegisterMessageError err = GetRegisterMsgBackend(new IrdTraceRegisterError(msg.ErrorRegister, msg.Address, msg.AddressComplete));
 						result.ErrorDescription = err.ErrorDescription;
 						result.Status = err.Status;
 						break;

@@ -40,6 +40,15 @@ namespace brabevex.I2cApi.DotNet.Tests
 				}
 				Assert.Equal("", errors);
 
+				// A compiler that compiled another file gives the code a fresh one gives.
+				File.WriteAllText(bad_ird, File.ReadAllText(IrdTests.TestIrd).Replace("direction=\"rw\"", "direction=\"ro\""));
+				IrdCompiler used = new IrdCompiler();
+				used.Compile(IrdTests.TestIrd, cs_path);
+				used.Compile(bad_ird, cs_path);
+				string used_source = File.ReadAllText(cs_path);
+				new IrdCompiler().Compile(bad_ird, cs_path);
+				Assert.Equal(File.ReadAllText(cs_path), used_source);
+
 				File.WriteAllText(bad_ird, File.ReadAllText(IrdTests.TestIrd).Replace("x / 2 - 40", "x / 2 -"));
 				File.Delete(cs_path);
 				Assert.Contains("formula", Assert.Throws<ExceptionIrdMap>(() => new IrdCompiler().Compile(bad_ird, cs_path)).Message);

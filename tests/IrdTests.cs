@@ -88,6 +88,12 @@ namespace brabevex.I2cApi.DotNet.Tests
 				Assert.Equal(new IrdReader().Read(TestIrd), new IrdReader().Read(dtd));
 				msg = Assert.Throws<ExceptionIrdReader>(() => new IrdReader().Read(WriteTemp(File.ReadAllText(dtd).Replace("<bus_type type=\"i2c\" />", "")))).Message;
 				Assert.Contains("line", msg);
+
+				string not_xml = WriteTemp("not an IRD file");
+				Assert.Contains(not_xml, Assert.Throws<ExceptionIrdReader>(() => new IrdReader().Read(not_xml)).Message);
+				IrdMap map = new IrdMap();
+				map.SetIrdFile(new I2cAddress(0x50, false), not_xml);
+				Assert.Contains(not_xml, Assert.Throws<ExceptionIrdMap>(() => map.GetIrdDevice(new I2cAddress(0x50, false))).Message);
 			}
 			finally
 			{

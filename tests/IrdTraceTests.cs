@@ -133,6 +133,16 @@ namespace brabevex.I2cApi.DotNet.Tests
 		}
 
 		[Fact]
+		public void AWriteToAMappedButAbsentDeviceShowsTheNackOnItsValueLine()
+		{
+			I2cAddress absent = new I2cAddress(0x51, false);
+			IrdTraceFormatter f = Trace(IrdTests.TestIrd, absent, true, false, board =>
+				Assert.Throws<ExceptionMasterAddress>(() => board.Master.TransferData(new MasterMessageTx(absent, new byte[] { 0x04, 0xFE, 0xFF }))));
+			Assert.Equal("I2C Address: NACK", Assert.IsType<IrdTraceFormatter.RegisterMessageError>(Assert.Single(f.GetRegisterMsg(0))).ErrorDescription);
+			Assert.Equal("I2C Address: NACK", Assert.IsType<IrdTraceFormatter.ValueMessageError>(Assert.Single(f.GetValueMsg(0))).ErrorDescription);
+		}
+
+		[Fact]
 		public void AValueSplitOverTwoMessagesIsCompletedFromTheEarlierOne()
 		{
 			string split = TestIrdWith("<value id=\"counter\"",
