@@ -114,7 +114,7 @@ namespace brabevex.I2cApi.DotNet {
 			m_neg_tester = neg_tester;
 			m_convert_completion = (ConvertCompletion*) Module1.@new( (ulong) sizeof( ConvertCompletion ) );
 			*(long*) m_convert_completion = (long) GCHandle.ToIntPtr( GCHandle.Alloc( this ) );
-			Module1.akl( m_neg_tester, (long) m_convert_completion, ConvertCompletion.COMPLETION );
+			Module1.akl( m_neg_tester, (long) m_convert_completion, (long) (delegate*<ConvertCompletion*, CNegativeTester.EResult, void>) &ConvertCompletion.Completion );
 			
 		}
 		
@@ -156,6 +156,49 @@ namespace brabevex.I2cApi.DotNet {
 		#region Externals
 		
 		#region Methods
+		
+		/// <summary>
+		/// Hands a master program to the board's negative tester; returns when the board has taken
+		/// it. Completion is raised with the result when the board has run it.
+		/// </summary>
+		public unsafe void TransferData( MessagesMaster messages ) {
+			
+			CheckDisposed();
+			CNegativeTester.SMessagesMaster native = new CNegativeTester.SMessagesMaster();
+			native.m_count = native.m_capacity = messages.Levels.Count;
+			native.m_levels = (CNegativeTester.SLevelsMaster*) Module1.@new( (ulong) ( native.m_count * sizeof( CNegativeTester.SLevelsMaster ) ) );
+			native.m_loop_cnt = messages.LoopCnt;
+			native.m_nack_behaviour = (CNegativeTester.ENackBehaviour) messages.NackBehaviour;
+			for ( int i = 0; i < native.m_count; i++ ) {
+				
+				LevelsMaster level = messages.Levels[i];
+				CNegativeTester.SLevelsMaster* target = &native.m_levels[i];
+				target->m_scl = level.Scl;
+				target->m_sda = level.Sda;
+				target->m_testpin1 = level.Testpin1;
+				target->m_testpin2 = level.Testpin2;
+				target->m_time = level.Time;
+				target->m_stop_trigger = (CNegativeTester.EStopTrigger) level.StopTrigger;
+				target->m_ignore_stretching = level.IgnoreStretching;
+				target->m_drive_sda = level.DriveSda;
+				target->m_high_speed_current_source = level.EnableHighSpeedCurrentSource;
+				
+			}
+			try {
+				
+				Module1.NegativeTesterTransferData( m_neg_tester, &native );
+				
+			} catch ( NativeException e ) {
+				
+				throw ExceptionMapping.ToManaged( e );
+				
+			} finally {
+				
+				Module1.wp( &native );
+				
+			}
+			
+		}
 		
 		/// <summary>
 		/// Convert number of nanoseconds to timebase ticks.

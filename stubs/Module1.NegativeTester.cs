@@ -1,8 +1,10 @@
 // Stand-in for the native layer brabevex.I2cApi.Cpp (not in the tree): the negative tester.
 // CNegativeTesterMaster and CNegativeTesterSlave build programs of timed bus levels in unmanaged
 // vectors: each master command appends the SCL/SDA levels with the times of its settings (ns,
-// turned into ticks of mv ns), each slave command its receiver/transmitter steps.
+// turned into ticks of mv ns), each slave command its receiver/transmitter steps. The board's
+// negative tester runs a master program on the board's simulated bus (SimBus).
 using System;
+using System.Runtime.InteropServices;
 
 namespace brabevex.I2cApi.Cpp
 {
@@ -17,14 +19,14 @@ namespace brabevex.I2cApi.Cpp
 
 		public enum EStopTrigger { STOP_TRIGGER_NONE, STOP_TRIGGER_ARBITRATION_LOST, STOP_TRIGGER_ARBITRATION_NOT_LOST }
 
+		public enum EResult { RESULT_OK, RESULT_ARBITRATION_LOST, RESULT_NACK }
+
 		public struct SLevelsMaster
 		{
 			public bool m_scl, m_sda, m_testpin1, m_testpin2;
 			public uint m_time;
 			public EStopTrigger m_stop_trigger;
 			public bool m_ignore_stretching, m_drive_sda, m_high_speed_current_source;
-			/// <summary>A received ACK bit whose NACK is handled by the NACK behaviour.</summary>
-			public bool m_check_ack;
 		}
 
 		public struct SMessagesMaster
@@ -58,23 +60,107 @@ namespace brabevex.I2cApi.Cpp
 	}
 
 	/// <summary>
-	/// The board's negative tester: holds the completion converter registered through akl.
+	/// The board's negative tester: holds the completion converter registered through akl and
+	/// runs master programs on the board's bus.
 	/// </summary>
-	public sealed class SimNegativeTester
+	public sealed unsafe class SimNegativeTester
 	{
 		public long ConvertCompletion;
 		public long CompletionMethod;
+		readonly SimBus m_bus;
+
+		public SimNegativeTester(SimBoard board)
+		{
+			m_bus = board.Bus;
+		}
+
+		/// <summary>
+		/// Runs the program once and then LoopCnt times again, reading the bus from its levels:
+		/// SDA falling or rising while SCL stays high is a START or STOP, each SCL rising edge a bit,
+		/// 9 bits a byte with its ACK bit. Where the master releases SDA the memory slave drives it:
+		/// its ACK of a byte it takes, the bits of a byte it sends. An ACK bit whose stop trigger is
+		/// STOP_TRIGGER_ARBITRATION_NOT_LOST (a received ACK bit that does not ignore a NACK) ends
+		/// the program on a NACK as the NACK behaviour says. One master on the bus never loses
+		/// arbitration.
+		/// </summary>
+		public CNegativeTester.EResult Run(CNegativeTester.SMessagesMaster* program)
+		{
+			CNegativeTester.EResult result = CNegativeTester.EResult.RESULT_OK;
+			m_bus.Transfer(() =>
+			{
+				ulong time = m_bus.NowNs;
+				bool scl = true, sda = true, is_address = false, slave_ack = false, slave_sends = false;
+				int bits = 0, value = 0;
+				byte slave_byte = 0;
+				bool ended = false;
+				for (int loop = 0; loop <= program->m_loop_cnt && !ended; loop++)
+				{
+					for (int i = 0; i < program->m_count; i++)
+					{
+						CNegativeTester.SLevelsMaster* level = &program->m_levels[i];
+						ulong duration = Module1.akn(level->m_time);
+						bool line = level->m_drive_sda ? level->m_sda
+							: bits < 8 ? !slave_sends || ((slave_byte >> (7 - bits)) & 1) != 0
+							: slave_sends || !slave_ack;
+						if (level->m_scl && scl && line != sda)
+						{
+							m_bus.Record(line ? SimBusEventKind.STOP : SimBusEventKind.START, 0, false, false, time);
+							bits = value = 0;
+							is_address = !line;
+							slave_sends = false;
+						}
+						else if (level->m_scl && !scl && bits < 8)
+						{
+							value = (value << 1) | (line ? 1 : 0);
+							if (++bits == 8 && !slave_sends)
+								slave_ack = m_bus.SlaveTakes((byte) value, is_address);
+						}
+						else if (level->m_scl && !scl)
+						{
+							m_bus.Record(SimBusEventKind.BYTE, (byte) value, !line, is_address, time + duration);
+							slave_sends = (is_address || slave_sends) && !line && m_bus.SlaveTransmits;
+							if (slave_sends)
+								slave_byte = m_bus.SlaveSends();
+							bits = value = 0;
+							is_address = false;
+							if (line && level->m_stop_trigger == CNegativeTester.EStopTrigger.STOP_TRIGGER_ARBITRATION_NOT_LOST)
+							{
+								result = CNegativeTester.EResult.RESULT_NACK;
+								time += duration;
+								// NACK_RESTART: the next loop begins with the program's START.
+								ended = program->m_nack_behaviour != CNegativeTester.ENackBehaviour.NACK_RESTART;
+								if (program->m_nack_behaviour == CNegativeTester.ENackBehaviour.NACK_GENERATE_STOP)
+									m_bus.Record(SimBusEventKind.STOP, 0, false, false, time);
+								scl = sda = true;
+								break;
+							}
+						}
+						scl = level->m_scl;
+						sda = line;
+						time += duration;
+					}
+				}
+				m_bus.NowNs = time;
+			});
+			return result;
+		}
 	}
 
 	/// <summary>
 	/// Converter of the negative tester's completion: a GCHandle of the NegativeTester at offset 0.
 	/// </summary>
-	public struct ConvertCompletion
+	public unsafe struct ConvertCompletion
 	{
-		/// <summary>Stands for the native member function ConvertCompletion::Completion.</summary>
-		public const long COMPLETION = 1;
-
 		public long handle;
+
+		/// <summary>
+		/// Hands the result of a program the board has run to the managed NegativeTester.
+		/// </summary>
+		public static void Completion(ConvertCompletion* converter, CNegativeTester.EResult result)
+		{
+			GCHandle neg_tester = GCHandle.FromIntPtr(new IntPtr(converter->handle));
+			((brabevex.I2cApi.DotNet.NegativeTester) neg_tester.Target).OnCompletion((brabevex.I2cApi.DotNet.NegativeTester.EResult) result);
+		}
 	}
 
 	/// <summary>
@@ -107,7 +193,7 @@ namespace brabevex.I2cApi.Cpp
 
 		public static CNegativeTester* BoardGetNegativeTester(CBoard* board)
 		{
-			return (CNegativeTester*) SimBoard.From(board).Part("negative tester", sizeof(CNegativeTester), b => new SimNegativeTester());
+			return (CNegativeTester*) SimBoard.From(board).Part("negative tester", sizeof(CNegativeTester), b => new SimNegativeTester(b));
 		}
 
 		/// <summary>Registers the completion converter and its method (0, 0 unregisters).</summary>
@@ -116,6 +202,18 @@ namespace brabevex.I2cApi.Cpp
 			SimNegativeTester sim = SimBoard.Sim<SimNegativeTester>(neg_tester);
 			sim.ConvertCompletion = convert_completion;
 			sim.CompletionMethod = method;
+		}
+
+		/// <summary>
+		/// Runs a master program on the board's bus, then calls the completion converter with its
+		/// result.
+		/// </summary>
+		public static void NegativeTesterTransferData(CNegativeTester* neg_tester, CNegativeTester.SMessagesMaster* program)
+		{
+			SimNegativeTester sim = SimBoard.Sim<SimNegativeTester>(neg_tester);
+			CNegativeTester.EResult result = sim.Run(program);
+			if (sim.ConvertCompletion != 0 && sim.CompletionMethod != 0)
+				((delegate*<ConvertCompletion*, CNegativeTester.EResult, void>) sim.CompletionMethod)((ConvertCompletion*) sim.ConvertCompletion, result);
 		}
 
 		public static uint akm(ulong nanoseconds)
@@ -275,7 +373,9 @@ namespace brabevex.I2cApi.Cpp
 			}
 			CNegativeTester.SLevelsMaster* high = MasterLevel(master, true, data, high_speed ? master->m_hs_high : master->m_high, drive_sda);
 			high->m_high_speed_current_source = current_source;
-			high->m_check_ack = check_ack;
+			// A NACK (SDA not pulled low by the slave) is the arbitration that was not lost.
+			if (check_ack)
+				high->m_stop_trigger = CNegativeTester.EStopTrigger.STOP_TRIGGER_ARBITRATION_NOT_LOST;
 			if (master->m_stop_at_arbitration_lost && drive_sda && data)
 				high->m_stop_trigger = CNegativeTester.EStopTrigger.STOP_TRIGGER_ARBITRATION_LOST;
 			MasterLevel(master, false, data, high_speed ? master->m_hs_low_after_high : master->m_low_after_high, drive_sda);

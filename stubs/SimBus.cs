@@ -87,13 +87,18 @@ namespace brabevex.I2cApi.Cpp
 		private byte m_pec;
 		private SimTransfer m_transfer;
 		/// <summary>
-		/// The last transfer ended without STOP: the bus is still held, the next begins with a
+		/// A START is on the bus and no STOP since: a transfer after one without STOP begins with a
 		/// REPEATED START.
 		/// </summary>
-		private bool m_held;
+		private bool m_busy;
+		/// <summary>
+		/// The memory slave: addressed by the last address byte, for reading when its R/W bit is
+		/// set; the first byte written to it sets its pointer.
+		/// </summary>
+		private bool m_addressed, m_read, m_pointer_next;
 
 		/// <summary>
-		/// Runs one transfer (START, or REPEATED START on a held bus, the segments with a REPEATED START between them, STOP when
+		/// Runs one transfer (START, the segments with a REPEATED START between them, STOP when
 		/// stop is set). A NACK, or progress(current_data_bytes, max_data_bytes) returning false,
 		/// ends it with a STOP.
 		/// </summary>
@@ -101,10 +106,7 @@ namespace brabevex.I2cApi.Cpp
 		{
 			lock (this)
 			{
-				m_transfer = new SimTransfer();
-				m_transfer.StartNs = NowNs;
-				m_transfer.BitrateHz = BitrateHz;
-				m_pec = 0;
+				Begin();
 				uint max_bytes = 0;
 				uint current_bytes = 0;
 				foreach (SimSegment segment in segments)
@@ -116,12 +118,12 @@ namespace brabevex.I2cApi.Cpp
 				for (int i = 0; i < segments.Count && !ended; i++)
 				{
 					SimSegment segment = segments[i];
-					Condition(i == 0 && !m_held ? SimBusEventKind.START : SimBusEventKind.REPEATED_START);
+					Condition(i == 0 ? SimBusEventKind.START : SimBusEventKind.REPEATED_START);
 					// A 10 bit address starts with 11110xx; no 10 bit slave is on the bus.
 					byte address_byte = segment.TenBit
 						? (byte) (0xF0 | ((segment.Address >> 7) & 0x06) | (segment.Read ? 1 : 0))
 						: (byte) ((segment.Address << 1) | (segment.Read ? 1 : 0));
-					segment.AddressAck = !segment.TenBit && segment.Address == MEMORY_SLAVE_ADDRESS;
+					segment.AddressAck = SlaveTakes(address_byte, true);
 					segment.BytesTransferred = 0;
 					segment.RxData = new byte[0];
 					Byte(address_byte, segment.AddressAck, true);
@@ -145,20 +147,14 @@ namespace brabevex.I2cApi.Cpp
 						byte value;
 						if (segment.Read)
 						{
-							value = segment.RxPec && last ? m_pec : Memory[m_pointer++];
+							value = segment.RxPec && last ? m_pec : SlaveSends();
 							rx_data.Add(value);
 							ack = !last;
 						}
 						else
 						{
 							value = segment.TxData[n];
-							ack = true;
-							if (segment.TxPec && last)
-								ack = value == m_pec;
-							else if (n == 0)
-								m_pointer = value;
-							else
-								Memory[m_pointer++] = value;
+							ack = segment.TxPec && last ? value == m_pec : SlaveTakes(value, false);
 						}
 						Byte(value, ack, false);
 						segment.BytesTransferred++;
@@ -172,14 +168,78 @@ namespace brabevex.I2cApi.Cpp
 				}
 				if (stop || ended)
 					Condition(SimBusEventKind.STOP);
-				m_held = !stop && !ended;
-				m_transfer.StopNs = NowNs;
-				SimTransfer transfer = m_transfer;
-				Action<SimTransfer> handler = Transferred;
-				if (handler != null)
-					handler(transfer);
-				return transfer;
+				return End();
 			}
+		}
+
+		/// <summary>
+		/// Runs one transfer that drive puts on the bus itself (the negative tester): through
+		/// Record, SlaveTakes and SlaveSends, and NowNs set to the time it ends.
+		/// </summary>
+		public SimTransfer Transfer(Action drive)
+		{
+			lock (this)
+			{
+				Begin();
+				drive();
+				return End();
+			}
+		}
+
+		private void Begin()
+		{
+			m_transfer = new SimTransfer();
+			m_transfer.StartNs = NowNs;
+			m_transfer.BitrateHz = BitrateHz;
+			m_pec = 0;
+		}
+
+		private SimTransfer End()
+		{
+			m_transfer.StopNs = NowNs;
+			SimTransfer transfer = m_transfer;
+			Action<SimTransfer> handler = Transferred;
+			if (handler != null)
+				handler(transfer);
+			return transfer;
+		}
+
+		/// <summary>
+		/// The memory slave takes a byte the master sent (its address byte after a START, when
+		/// is_address is set) and answers with its ACK: true when it is addressed.
+		/// </summary>
+		public bool SlaveTakes(byte value, bool is_address)
+		{
+			if (is_address)
+			{
+				// A 10 bit address byte (11110xx) never matches: no 10 bit slave is on the bus.
+				m_addressed = (value >> 1) == MEMORY_SLAVE_ADDRESS;
+				m_read = (value & 1) != 0;
+				m_pointer_next = true;
+			}
+			else if (m_addressed && !m_read && m_pointer_next)
+			{
+				m_pointer = value;
+				m_pointer_next = false;
+			}
+			else if (m_addressed && !m_read)
+			{
+				Memory[m_pointer++] = value;
+			}
+			return m_addressed;
+		}
+
+		/// <summary>
+		/// True when the memory slave is addressed for reading: it sends the bytes at its pointer.
+		/// </summary>
+		public bool SlaveTransmits
+		{
+			get { return m_addressed && m_read; }
+		}
+
+		public byte SlaveSends()
+		{
+			return Memory[m_pointer++];
 		}
 
 		private ulong BitNs
@@ -189,27 +249,37 @@ namespace brabevex.I2cApi.Cpp
 
 		private void Condition(SimBusEventKind kind)
 		{
-			SimBusEvent bus_event = new SimBusEvent();
-			bus_event.Kind = kind;
-			bus_event.TimeNs = NowNs;
-			m_transfer.Events.Add(bus_event);
+			Record(kind, 0, false, false, NowNs);
 			NowNs += BitNs;
 		}
 
 		private void Byte(byte value, bool ack, bool is_address)
 		{
-			SimBusEvent bus_event = new SimBusEvent();
-			bus_event.Kind = SimBusEventKind.BYTE;
 			NowNs += 9 * BitNs;
-			bus_event.TimeNs = NowNs;
-			bus_event.Value = value;
-			bus_event.Ack = ack;
-			bus_event.IsAddress = is_address;
-			m_transfer.Events.Add(bus_event);
+			Record(SimBusEventKind.BYTE, value, ack, is_address, NowNs);
 			// SMBus PEC: CRC-8, polynomial x^8 + x^2 + x + 1, over every byte of the transfer.
 			m_pec ^= value;
 			for (int bit = 0; bit < 8; bit++)
 				m_pec = (byte) ((m_pec & 0x80) != 0 ? (m_pec << 1) ^ 0x07 : m_pec << 1);
+		}
+
+		/// <summary>
+		/// Records a condition, or a byte with its ACK bit, at its time. A START on a busy bus is a
+		/// REPEATED START.
+		/// </summary>
+		public void Record(SimBusEventKind kind, byte value, bool ack, bool is_address, ulong time_ns)
+		{
+			if (kind == SimBusEventKind.START && m_busy)
+				kind = SimBusEventKind.REPEATED_START;
+			if (kind != SimBusEventKind.BYTE)
+				m_busy = kind != SimBusEventKind.STOP;
+			SimBusEvent bus_event = new SimBusEvent();
+			bus_event.Kind = kind;
+			bus_event.TimeNs = time_ns;
+			bus_event.Value = value;
+			bus_event.Ack = ack;
+			bus_event.IsAddress = is_address;
+			m_transfer.Events.Add(bus_event);
 		}
 	}
 }

@@ -58,6 +58,50 @@ namespace brabevex.I2cApi.DotNet.Tests
 			return (byte) crc;
 		}
 
+		static NegativeTester.MessagesMaster WriteProgram(byte address, params byte[] data)
+		{
+			using (var master = new NegativeTesterMaster())
+			{
+				master.SendStart();
+				foreach (byte b in new[] { (byte) (address << 1) }.Concat(data))
+				{
+					master.SendByte(b);
+					master.ReceiveAckBit(false);
+				}
+				master.SendStop();
+				return master.GetMessages();
+			}
+		}
+
+		[Fact]
+		public void AWriteProgramRunsOnTheBoardBusAndCompletes()
+		{
+			var slave = new I2cAddress(0x50, false);
+			using (Board board = new Board())
+			using (TracerMessageList list = new TracerMessageList())
+			{
+				board.Tracer.TracerMsgList = list;
+				var results = new List<NegativeTester.EResult>();
+				board.NegativeTester.Completion += (sender, e) => results.Add(e.Result);
+				board.NegativeTester.TransferData(WriteProgram(0x50, 0x3A, 0x15, 0x8E));
+				Assert.Equal(NegativeTester.EResult.RESULT_OK, Assert.Single(results));
+				var read = new MasterMessageRx(slave, 2);
+				board.Master.TransferData(new MasterMessageList { new MasterMessageTx(slave, new byte[] { 0x3A }), read });
+				Assert.Equal(new byte[] { 0x15, 0x8E }, read.Data);
+				board.Tracer.ReceiveMessages();
+				var traced = (ParsedTraceData) new ParsedTracerMessageList(list, 16)[0];
+				Assert.Equal(slave, traced.Address);
+				Assert.Equal(new byte[] { 0x3A, 0x15, 0x8E }, traced.Data);
+
+				board.NegativeTester.TransferData(WriteProgram(0x51, 0x3A, 0x77, 0x77));
+				Assert.Equal(NegativeTester.EResult.RESULT_NACK, results[1]);
+				Assert.Equal(2, results.Count);
+				read = new MasterMessageRx(slave, 2);
+				board.Master.TransferData(new MasterMessageList { new MasterMessageTx(slave, new byte[] { 0x3A }), read });
+				Assert.Equal(new byte[] { 0x15, 0x8E }, read.Data);
+			}
+		}
+
 		[Fact]
 		public void MasterProgramGivesTheLevelsAndTimesOfItsBitrate()
 		{
