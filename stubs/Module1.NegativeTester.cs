@@ -99,6 +99,7 @@ namespace brabevex.I2cApi.Cpp
 					{
 						CNegativeTester.SLevelsMaster* level = &program->m_levels[i];
 						ulong duration = Module1.akn(level->m_time);
+						bool nack = false;
 						bool line = level->m_drive_sda ? level->m_sda
 							: bits < 8 ? !slave_sends || ((slave_byte >> (7 - bits)) & 1) != 0
 							: slave_sends || !slave_ack;
@@ -123,21 +124,20 @@ namespace brabevex.I2cApi.Cpp
 								slave_byte = m_bus.SlaveSends();
 							bits = value = 0;
 							is_address = false;
-							if (line && level->m_stop_trigger == CNegativeTester.EStopTrigger.STOP_TRIGGER_ARBITRATION_NOT_LOST)
-							{
-								result = CNegativeTester.EResult.RESULT_NACK;
-								time += duration;
-								// NACK_RESTART: the next loop begins with the program's START.
-								ended = program->m_nack_behaviour != CNegativeTester.ENackBehaviour.NACK_RESTART;
-								if (program->m_nack_behaviour == CNegativeTester.ENackBehaviour.NACK_GENERATE_STOP)
-									m_bus.Record(SimBusEventKind.STOP, 0, false, false, time);
-								scl = sda = true;
-								break;
-							}
+							nack = line && level->m_stop_trigger == CNegativeTester.EStopTrigger.STOP_TRIGGER_ARBITRATION_NOT_LOST;
 						}
 						scl = level->m_scl;
 						sda = line;
 						time += duration;
+						if (nack)
+						{
+							result = CNegativeTester.EResult.RESULT_NACK;
+							// NACK_RESTART: the next loop begins with the program's START.
+							ended = program->m_nack_behaviour != CNegativeTester.ENackBehaviour.NACK_RESTART;
+							if (program->m_nack_behaviour == CNegativeTester.ENackBehaviour.NACK_GENERATE_STOP)
+								m_bus.Record(SimBusEventKind.STOP, 0, false, false, time);
+							break;
+						}
 					}
 				}
 				m_bus.NowNs = time;
