@@ -119,7 +119,8 @@ namespace brabevex.I2cApi.DotNet
 		}
 
 		/// <summary>
-		/// Dispose(false) throws, so every Board has to be disposed explicitly.
+		/// Dispose(false) throws while the board is still open, so every opened Board has to be
+		/// disposed explicitly.
 		/// </summary>
 		~Board()
 		{
@@ -433,14 +434,15 @@ namespace brabevex.I2cApi.DotNet
 
 		/// <summary>
 		/// Dispose() destroys the CBoard object and all interfaces of this board.
-		/// A Board object that gets finalized without a call to Dispose() throws an exception.
+		/// A Board object that gets finalized with its board still open throws an exception.
 		/// </summary>
-		protected void Dispose(bool disposing)
+		unsafe protected void Dispose(bool disposing)
 		{
-			// disposing is false only when called from the finalizer.
+			// disposing is false only when called from the finalizer. An object whose construction
+			// failed before it opened a board holds nothing to dispose.
 			if (disposing)
 				NoThrowDispose();
-			else
+			else if (m_board != null)
 				ThrowMissingDispose();
 		}
 		

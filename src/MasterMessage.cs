@@ -83,6 +83,7 @@ namespace brabevex.I2cApi.DotNet
 			// The data is copied through the constructor, so the clone has its own byte list.
 			MasterMessageTx ret = new MasterMessageTx(Address, Data);
 			ret.m_bytes_transferred = m_bytes_transferred;
+			ret.WeakTermination = WeakTermination;
 
 			return ret;
 		}
@@ -115,6 +116,7 @@ namespace brabevex.I2cApi.DotNet
 			uint num_bytes = m_number_bytes;
 			ret = new MasterMessageRx(Address, num_bytes);
 			ret.Data.AddRange(Data);
+			ret.WeakTermination = WeakTermination;
 
 			return ret;
 		}

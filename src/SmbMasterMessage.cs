@@ -612,9 +612,9 @@ namespace brabevex.I2cApi.DotNet
             [MarshalAs(UnmanagedType.U1)] bool with_pec)
             : base(i2c_address, cmd, with_pec) 
         {
-            // Unlike the block base class, this stores the caller's list itself, with no copy;
-            // later changes to that list change DataTx.
-            m_data_tx = data_tx;
+            // As in the block base class, the payload is copied on construction; later changes to
+            // the caller's list do not reach DataTx.
+            m_data_tx = (ArrayListByte)data_tx.Clone();
             m_data_rx = new ArrayListByte();
         }
 

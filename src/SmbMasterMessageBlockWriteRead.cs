@@ -4,15 +4,15 @@ namespace brabevex.I2cApi.DotNet
         SmbMasterMessageCmd
     {
         /// <summary>
-        /// Keeps the caller's transmit list by reference, so later changes to that list show in
-        /// DataTx; the receive list always starts empty.
+        /// Copies the caller's transmit list, so later changes to that list do not show in DataTx;
+        /// the receive list always starts empty.
         /// </summary>
         public SmbMasterMessageBlockWriteRead(I2cAddress i2c_address, byte cmd, ArrayListByte data_tx, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool with_pec)
             : base(i2c_address, cmd, with_pec)
         {
             // constructor body
             #region constructor body
-            this.m_data_tx = data_tx;
+            this.m_data_tx = (ArrayListByte)data_tx.Clone();
             this.m_data_rx = new ArrayListByte();
             #endregion
         }

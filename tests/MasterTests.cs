@@ -19,6 +19,9 @@ namespace brabevex.I2cApi.DotNet.Tests
 				board.Master.TransferData(new MasterMessageList { write, pointer, read });
 				Assert.Equal(4u, write.BytesTransferred);
 				Assert.Equal(new byte[] { 0xA2, 0xA3 }, read.Data);
+				write.WeakTermination = read.WeakTermination = true;
+				Assert.True(((MasterMessage) write.Clone()).WeakTermination);
+				Assert.True(((MasterMessage) read.Clone()).WeakTermination);
 			}
 		}
 
