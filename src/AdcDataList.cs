@@ -48,7 +48,10 @@ public sealed partial class AdcDataList : IReadOnlyList<AdcData>, IDisposable
 
     private void ReleaseResources()
     {
-        // Clear runs first because it reads Count from m_data, which is nulled below.
+        // Clear runs first because it reads Count from m_data, which is nulled below; a second
+        // Dispose finds it null and has nothing left to release.
+        if (m_data == null)
+            return;
         Clear();
         {
             var disposable = m_data as IDisposable;

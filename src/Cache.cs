@@ -45,8 +45,8 @@ namespace brabevex.I2cApi.DotNet
                 }
 
                 m_limit = value;
-                // Shrinking the limit evicts at most one or two entries here, so the count may
-                // stay above the new limit.
+                // Shrinking the limit evicts at most the two least recently used entries here, so
+                // the count may stay above the new limit.
                 LimitSize();
             }
         }
@@ -158,6 +158,7 @@ namespace brabevex.I2cApi.DotNet
             object lru_entry = null;
             object lru_entry_prev = null;
             int oldest_cnt = int.MaxValue;
+            int oldest_cnt_prev = int.MaxValue;
             int min_cnt;
 
             IDictionaryEnumerator iter = m_values.GetEnumerator();
@@ -165,14 +166,21 @@ namespace brabevex.I2cApi.DotNet
             {
                 do
                 {
-                    // Each new minimum moves the previous minimum into lru_entry_prev. Both are
-                    // removed below.
+                    // Each new minimum moves the previous minimum into lru_entry_prev, and an entry
+                    // between the two becomes lru_entry_prev, so the two least recently used
+                    // entries are removed below.
                     min_cnt = ((Value)iter.Value).live_cnt;
                     if (min_cnt < oldest_cnt)
                     {
+                        oldest_cnt_prev = oldest_cnt;
                         oldest_cnt = min_cnt;
                         lru_entry_prev = lru_entry;
                         lru_entry = iter.Key;
+                    }
+                    else if (min_cnt < oldest_cnt_prev)
+                    {
+                        oldest_cnt_prev = min_cnt;
+                        lru_entry_prev = iter.Key;
                     }
                 }
                 while (iter.MoveNext() == true);

@@ -40,7 +40,7 @@ namespace brabevex.I2cApi.DotNet
       StringBuilder rStrInfo = new StringBuilder("FindLogicContainerMessage\r\n");
       // Append elements
       rStrInfo.AppendFormat("  LogicOperation={0}\r\n", LogicOperation);
-      for (int i = 0; i < Rules.Count; ++i)
+      for (int i = 0; Rules != null && i < Rules.Count; ++i)
       {
         rStrInfo.AppendFormat("  Rules[{0}]\r\n", i);
         // Each nested rule's lines are shifted right so a rule inside a container reads as one

@@ -596,8 +596,10 @@ namespace brabevex.I2cApi.DotNet
             // This indents the nested summary under its parent. The first line gets four spaces
             // from the format string. Each following line that started with one space gets four
             // more, so "  Minimum=" becomes "      Minimum=" (six spaces). The nested text's final
-            // line break has no space after it, so it is left unchanged.
-            b.AppendFormat("    {0}", _subMessage.ToString().Replace("\r\n ", "\r\n     "));
+            // line break has no space after it, so it is left unchanged. A null sub-rule adds
+            // nothing, as in Equals and GetHashCode.
+            if (!Object.ReferenceEquals(_subMessage, null))
+                b.AppendFormat("    {0}", _subMessage.ToString().Replace("\r\n ", "\r\n     "));
             return b.ToString();
         }
 

@@ -20,11 +20,11 @@ namespace brabevex.I2cApi.DotNet
       if (Direction != obj.Direction) return false;
       if (Pec != obj.Pec) return false;
       if (Id != obj.Id) return false;
-      // Two rules with null minimum values are equal; a null against a non-null minimum is not.
-      if (ReferenceEquals(ValueRawMin, null)) return ReferenceEquals(obj.ValueRawMin, null);
-      // Byte[] minimums are compared by reference here, so two arrays with the same bytes are
-      // unequal unless they are the same instance.
-      return ValueRawMin.Equals(obj.ValueRawMin);
+      // Two rules with null minimum (or maximum) values are equal; a null against a non-null one
+      // is not. Byte[] values are compared by reference here, so two arrays with the same bytes
+      // are unequal unless they are the same instance.
+      if (!Object.Equals(ValueRawMin, obj.ValueRawMin)) return false;
+      return Object.Equals(ValueRawMax, obj.ValueRawMax);
     }
 
     /// <summary>
@@ -38,7 +38,6 @@ namespace brabevex.I2cApi.DotNet
         hash = hash ^ Id.GetHashCode();
       if (!ReferenceEquals(ValueRawMin, null))
         hash = hash ^ ValueRawMin.GetHashCode();
-      // ValueRawMax takes part in the hash even though Equals does not compare it.
       if (!ReferenceEquals(ValueRawMax, null))
         hash = hash ^ ValueRawMax.GetHashCode();
       return hash;

@@ -29,6 +29,7 @@ namespace brabevex.I2cApi.DotNet
             ParsedTraceData clone = new ParsedTraceData();
             clone.i2c_address = (I2cAddress)i2c_address.Clone();
             clone.i2c_address_status = i2c_address_status;
+            clone.i2c_address_complete = i2c_address_complete;
             clone.data_direction = data_direction;
             clone.start_timestamp = start_timestamp;            
             clone.stop_timestamp = stop_timestamp;
@@ -40,6 +41,8 @@ namespace brabevex.I2cApi.DotNet
             clone.first_data_byte_index = first_data_byte_index;
             clone.data = (ArrayListByte)data.Clone();
             clone.speed = speed;
+            clone.min_timestamp_diff = min_timestamp_diff;
+            clone.max_timestamp_diff = max_timestamp_diff;
             return clone;
         }        
     }

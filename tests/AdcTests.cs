@@ -73,6 +73,8 @@ namespace brabevex.I2cApi.DotNet.Tests
 				Assert.DoesNotContain(first_files, File.Exists);
 				Assert.Equal(second.TimestampStart, list.get_Item(0).TimestampStart);
 				Assert.Equal(second.DataSda, list.get_Item(0).DataSda);
+				// the using disposes the list a second time
+				list.Dispose();
 			}
 		}
 

@@ -60,6 +60,29 @@ namespace brabevex.I2cApi.DotNet.Tests
 			Assert.Equal(new FindLogicContainerMessage(), new FindLogicContainerMessage());
 			Assert.Contains("LogicOperation=OR", a.ToString());
 			Assert.Contains("Rules[1]", a.ToString());
+			Assert.Contains("SubMessage", new FindRuleSubMessageContainerAnyPos().ToString());
+
+			FindRuleIrdValue low = new FindRuleIrdValue { Id = "temp", ValueRawMin = 1u, ValueRawMax = 5u };
+			Assert.NotEqual(low, new FindRuleIrdValue { Id = "temp", ValueRawMin = 1u, ValueRawMax = 9u });
+		}
+
+		[Fact]
+		public void AFullCacheEvictsTheLeastRecentlyUsedEntries()
+		{
+			Cache cache = new Cache();
+			cache.Limit = 4;
+			for (int key = 0; key < 4; key++)
+				cache.Add(key, key);
+			// Read in the order the table lists them, but the first one last: it is the newest,
+			// the second one the oldest.
+			List<object> order = new List<object>(cache.Values);
+			order.Add(order[0]);
+			order.RemoveAt(0);
+			order.ForEach(key => cache.GetItem(key));
+			cache.Add(4, 4);
+			Assert.Equal(order[order.Count - 1], cache.GetItem(order[order.Count - 1]));
+			Assert.Null(cache.GetItem(order[0]));
+			Assert.Equal(4, cache.GetItem(4));
 		}
 	}
 }
