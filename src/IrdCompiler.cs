@@ -128,8 +128,8 @@ namespace brabevex.I2cApi.DotNet
       }
 
       {
-        /* add prefix if string begins with a number */
-        if (Char.IsDigit (sb[0]))
+        /* add prefix if string begins with a number or has no letter or number at all */
+        if (sb.Length == 0 || Char.IsDigit (sb[0]))
           sb.Insert (0, prefix + "_");
       }
 

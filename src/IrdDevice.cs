@@ -1169,8 +1169,8 @@ namespace brabevex.I2cApi.DotNet
                     return false;
                 }
 
-                // Only the ranges take part in equality; Id is not compared, so types with
-                // different ids but the same ranges are equal.
+                if (Id != obj.Id)
+                    return false;
                 if (!IsEqual(Ranges, obj.Ranges))
                     return false;
 

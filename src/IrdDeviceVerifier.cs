@@ -555,9 +555,9 @@ namespace brabevex.I2cApi.DotNet
                             continue;
                         }
 
-                        // This early break is correct only when the sort keeps same-kind entries
-                        // in ascending Start order. ValueNameComparer returns 0 for entries of
-                        // different kinds, so a mixed list gives the sort no consistent order.
+                        // This early break is correct because the sort keeps same-kind entries in
+                        // ascending Start order: ValueNameComparer puts unsigned entries before
+                        // signed ones.
                         if (vnu32_2.Start > vnu32.Stop)
                         {
                             break;
@@ -777,11 +777,14 @@ namespace brabevex.I2cApi.DotNet
                         "IrdDevice::Value::ElementWidth must not be larger than 8.");
                 }
 
-                // dev.Types[...] throws KeyNotFoundException for an unknown TypeName.
-                // VerifyIdRefs, which reports missing types, runs after this method in Verify. An
-                // empty TypeName also reaches this lookup when Bcd or SignedValue is true.
+                // A TypeName that names no type is left to VerifyIdRefs, which runs after this
+                // method in Verify and reports the missing type. An empty TypeName gives no type,
+                // so Bcd or SignedValue true is refused for it below.
+                IrdDevice.Type type;
+                if (!dev.Types.TryGetValue(value.TypeName, out type) && value.TypeName != "")
+                    continue;
                 if (value.Bcd == isTrue &&
-                    (dev.Types[value.TypeName] as IrdDevice.TypeInt == null))
+                    (type as IrdDevice.TypeInt == null))
                 {
                     throw CreateValueException(value.Name, 
                         "IrdDevice::Value::Bcd cannot be \"true\" for the used type.");
@@ -789,7 +792,7 @@ namespace brabevex.I2cApi.DotNet
 
                 if (value.SignedValue == isTrue)
                 {
-                    if ((dev.Types[value.TypeName] as IrdDevice.TypeInt) == null)
+                    if ((type as IrdDevice.TypeInt) == null)
                     {
                         throw CreateValueException(value.Name, 
                             "IrdDevice::Value::SignedValue cannot be \"true\" for " +
@@ -1022,7 +1025,8 @@ namespace brabevex.I2cApi.DotNet
         }
 
         /// <summary>
-        /// Two entries of different kinds, or with equal Start, compare as equal.
+        /// Entries with equal Start compare as equal; of two entries of different kinds, the
+        /// unsigned one comes first.
         /// </summary>
         public int Compare(IrdDevice.TypeInt.ValueName a,
             IrdDevice.TypeInt.ValueName b)
@@ -1059,7 +1063,7 @@ namespace brabevex.I2cApi.DotNet
                 }
             }
 
-            return 0;
+            return (a_uint32 != null ? 0 : 1) - (b_uint32 != null ? 0 : 1);
         }
     }
 }

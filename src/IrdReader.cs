@@ -1352,8 +1352,9 @@ namespace brabevex.I2cApi.DotNet
             attribute = m_xml_reader.GetAttribute("element_width");
             if (attribute != null)
             {
-                val.ElementWidth = (byte)this.Str2Int32(attribute);
-                if (val.ElementWidth > 8)
+                int element_width = this.Str2Int32(attribute);
+                val.ElementWidth = (byte)element_width;
+                if (element_width < 0 || element_width > 8)
                 {
                     throw CreateStandardExceptionWithLine("The value of the \"element_width\" attribute in the <type> element is larger than 8.");
                 }
@@ -1509,6 +1510,12 @@ namespace brabevex.I2cApi.DotNet
                             result = expression.Calculate(variables);
 
                             decimal_places = Math.Max(decimal_places, NumberOfDecimalPlaces(result.ToString()));
+
+                            /* Only the numbers that get a value name below count; the range's end stops the loop before the counter wraps. */
+                            if (number == int_type.StopRangeU || number - int_type.StartRangeU >= 100000)
+                            {
+                                break;
+                            }
                         }
 
                         /* Generate format for number conversion. */
@@ -1524,8 +1531,8 @@ namespace brabevex.I2cApi.DotNet
                             new_ascii_value_uint.Name = result.ToString(number_format);
                             int_type.ValueNames.Add(new_ascii_value_uint);
 
-                            /* Make sure we're not creating too many value names. */
-                            if (int_type.ValueNames.Count > 100000)
+                            /* Make sure we're not creating too many value names, and stop at the range's end before the counter wraps. */
+                            if (int_type.ValueNames.Count > 100000 || number == int_type.StopRangeU)
                             {
                                 break;
                             }
@@ -1542,6 +1549,12 @@ namespace brabevex.I2cApi.DotNet
                             result = expression.Calculate(variables);
 
                             decimal_places = Math.Max(decimal_places, NumberOfDecimalPlaces(result.ToString()));
+
+                            /* Only the numbers that get a value name below count; the range's end stops the loop before the counter wraps. */
+                            if (number == int_type.StopRangeS || number - int_type.StartRangeS >= 100000)
+                            {
+                                break;
+                            }
                         }
 
                         /* Generate format for number conversion. */
@@ -1557,8 +1570,8 @@ namespace brabevex.I2cApi.DotNet
                             new_ascii_value_int.Name = result.ToString(number_format);
                             int_type.ValueNames.Add(new_ascii_value_int);
 
-                            /* Make sure we're not creating too many value names. */
-                            if (int_type.ValueNames.Count > 100000)
+                            /* Make sure we're not creating too many value names, and stop at the range's end before the counter wraps. */
+                            if (int_type.ValueNames.Count > 100000 || number == int_type.StopRangeS)
                             {
                                 break;
                             }
@@ -1837,6 +1850,7 @@ namespace brabevex.I2cApi.DotNet
                 // Do not support the old encryption type.
                 if (xml_type < encryption_type)
                 {
+                    raw_fs.Close();
                     throw this.CreateStandardException("This IRD file uses an old format, which is no longer supported.");
                 }
 
@@ -1845,6 +1859,7 @@ namespace brabevex.I2cApi.DotNet
                 /* Is there no decryption algorithm specified? */
                 if (decryption_algorithm == null)
                 {
+                    raw_fs.Close();
                     throw this.CreateStandardException("This IRD file is encrypted. Please specify a decryption key.");
                 }
 

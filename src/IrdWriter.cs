@@ -300,8 +300,8 @@ public sealed class IrdWriter
         // Sorting a copy leaves device.Registers untouched and makes the output order independent
         // of the dictionary's order.
         List<IrdDevice.Register> list = new List<IrdDevice.Register>(device.Registers.Values);
-        // List.Sort is not stable, and RegComparer returns 0 for registers without any sub
-        // address, so the order of those is not fixed.
+        // List.Sort is not stable, so the order of registers without any sub address, which
+        // RegComparer puts first, is not fixed.
         list.Sort(new RegComparer());
         foreach (IrdDevice.Register reg in list)
         {
@@ -621,23 +621,23 @@ public sealed class IrdWriter
             return new XmlTextWriter(new StreamWriter(filename));
         }
 
-        // The length check runs before the FileStream is created, so a wrong key leaves any
-        // existing file intact. 24 bytes is a three-key TripleDES key.
+        // The length check and the key setting run before the FileStream is created, so a wrong
+        // or weak key leaves any existing file intact. 24 bytes is a three-key TripleDES key.
         if (crypt_key.Length != 24)
         {
             throw new ExceptionIrdWriter("The encryption key must have a length of 24 bytes.");
         }
-
-        var fs = new FileStream(filename, FileMode.Create, FileAccess.Write);
-        // These header bytes are written raw, ahead of the ciphertext; a reader must consume them
-        // before decrypting.
-        fs.Write(version_array, 0, version_array.Length);
 
         var tdes = TripleDES.Create();
         tdes.Key = crypt_key;
         // The 8-byte IV matches the DES block size and is the same for every file, so a reader
         // needs these exact bytes. TripleDES.Create defaults to CBC with PKCS7 padding.
         tdes.IV = iv_array;
+
+        var fs = new FileStream(filename, FileMode.Create, FileAccess.Write);
+        // These header bytes are written raw, ahead of the ciphertext; a reader must consume them
+        // before decrypting.
+        fs.Write(version_array, 0, version_array.Length);
         // Data flows XML, then UTF-8, then gzip, then TripleDES, then the file, so compression
         // happens before encryption.
         return new XmlTextWriter(
@@ -654,7 +654,8 @@ public sealed class IrdWriter
 
     /// <summary>
     /// Orders by read sub address, falling back to the write sub address. A register readable at
-    /// 0x10 sorts before one only writable at 0x20.
+    /// 0x10 sorts before one only writable at 0x20. Registers without either sub address come
+    /// first.
     /// </summary>
     private class RegComparer : IComparer<IrdDevice.Register>
     {
@@ -672,8 +673,8 @@ public sealed class IrdWriter
             }
             else
             {
-                // A register without either sub address compares equal to every other register.
-                return 0;
+                // A register without either sub address sorts before every register with one.
+                return (y.SubAddrReadAvailable || y.SubAddrWriteAvailable) ? -1 : 0;
             }
             if (y.SubAddrReadAvailable == true)
             {
@@ -685,7 +686,7 @@ public sealed class IrdWriter
             }
             else
             {
-                return 0;
+                return 1;
             }
 
             if (reg1 > reg2)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using brabevex.I2cApi.DotNet;
 using Xunit;
 
@@ -51,6 +52,17 @@ namespace brabevex.I2cApi.DotNet.Tests
 				reader.CryptKey = Key;
 				Assert.Equal(device, reader.Read(crypted));
 				Assert.Contains("decryption key", Assert.Throws<ExceptionIrdReader>(() => new IrdReader().Read(crypted)).Message);
+
+				// A register without a sub address is written first, the others by sub address.
+				List<IrdDevice.Register> registers = new List<IrdDevice.Register>(device.Registers.Values);
+				registers.Reverse();
+				registers.Insert(1, new IrdDevice.Register { Id = "reg_empty", Name = "Empty", FormatOfRegister = IrdDevice.Register.Format.EMPTY });
+				device.Registers.Clear();
+				registers.ForEach(reg => device.Registers.Add(reg.Id, reg));
+				new IrdWriter().Write(plain, null, device);
+				string written = File.ReadAllText(plain);
+				string[] ids = { "reg_empty", "reg_config", "reg_temp", "reg_revision", "reg_counter", "reg_name", "reg_data" };
+				Assert.Equal(ids, ids.OrderBy(id => written.IndexOf("\"" + id + "\"")));
 			}
 			finally
 			{
@@ -77,6 +89,8 @@ namespace brabevex.I2cApi.DotNet.Tests
 				Assert.Contains("line 14", msg);
 				msg = Assert.Throws<ExceptionIrdReader>(() => new IrdReader().Read(verifier_broken)).Message;
 				Assert.Contains("IrdDevice::Registers does not contain an object with the ID \"reg_missing\"", msg);
+				msg = Assert.Throws<ExceptionIrdReader>(() => new IrdReader().Read(WriteTemp(text.Replace("<type name=\"t_temp\" unit=\"degC\" />", "<type name=\"t_missing\" bcd=\"true\" />")))).Message;
+				Assert.Contains("ID \"t_missing\"", msg);
 				msg = Assert.Throws<ExceptionIrdReader>(() => new IrdReader().Read(formula_broken)).Message;
 				Assert.Contains("invalid formula", msg);
 
@@ -94,6 +108,24 @@ namespace brabevex.I2cApi.DotNet.Tests
 				IrdMap map = new IrdMap();
 				map.SetIrdFile(new I2cAddress(0x50, false), not_xml);
 				Assert.Contains(not_xml, Assert.Throws<ExceptionIrdMap>(() => map.GetIrdDevice(new I2cAddress(0x50, false))).Message);
+			}
+			finally
+			{
+				TempFiles.ForEach(File.Delete);
+			}
+		}
+
+		[Fact]
+		public void FormulaValueNamesEndWithTheRangeOfA32BitType()
+		{
+			string text = File.ReadAllText(TestIrd).Replace("<type_array id=\"t_array\" length=\"4\" />", "<type_array id=\"t_array\" length=\"4\" />"
+				+ "<type_int id=\"t_dword\" width=\"dword\" signed=\"false\" formula=\"x\" />"
+				+ "<type_int id=\"t_top\" width=\"dword\" start_range=\"2147483645\" signed=\"true\" formula=\"x\" />");
+			try
+			{
+				IrdDevice device = new IrdReader().Read(WriteTemp(text));
+				Assert.Equal(100001, ((IrdDevice.TypeInt)device.Types["t_dword"]).ValueNames.Count);
+				Assert.Equal(3, ((IrdDevice.TypeInt)device.Types["t_top"]).ValueNames.Count);
 			}
 			finally
 			{
